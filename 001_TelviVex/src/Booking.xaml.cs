@@ -1,0 +1,93 @@
+using System;
+using System.Net.Http;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using System.Linq;
+
+namespace TelviVex
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Booking : ContentPage
+	{
+		public Booking ()
+		{
+			InitializeComponent ();
+			popup.IsVisible = true;
+			activityIndicator.IsRunning = true;
+			GetBooking();
+		}
+
+		protected override void OnAppearing()
+		{
+			// Reloaded on every appearance so the badge reflects changes made on the Cart page.
+			GetCart();
+			base.OnAppearing();
+		}
+
+		async void GetCart()
+		{
+			try
+			{
+				HttpClient client = new HttpClient();
+				string postData = "unid=" + App.pDeviceId;
+				var jSonDt = await client.GetStringAsync("https://shop-api.example//getCart.aspx?" + postData);
+				var jSonPost = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jSonDt);
+				// Only the first row's CNT field is read. short.Parse throws on values above 32767
+				// or non-numbers, and an empty array throws on [0]; the catch then leaves the
+				// badge text unchanged.
+				int len = short.Parse(jSonPost[0]["CNT"].ToString());
+				cart.Text = len.ToString();
+
+			}
+			catch(Exception e)
+			{
+				
+			}
+		}
+		async void GetBooking()
+		{
+			try
+			{
+				HttpClient client = new HttpClient();
+				string postData = "unid=" + App.pDeviceId;
+				postData += "&option=summary";
+				var jSonDt = await client.GetStringAsync("https://shop-api.example//getBooking.aspx?" + postData);
+				var BookDt = JsonConvert.DeserializeObject<List<BookDet>>(jSonDt);
+				if (BookDt.LongCount() != 0)
+				{
+					lstBook.ItemsSource = BookDt; lstBook.IsVisible = true; this.nocart.IsVisible = false;
+				}
+				else
+				{
+					lstBook.IsVisible = false; this.nocart.IsVisible = true;
+				}
+			}
+			catch(Exception e)
+			{
+				
+			}
+			// Runs after both success and a caught failure, so the overlay shown by the
+			// constructor always clears, even if neither the list nor the notice was updated.
+			popup.IsVisible = false;
+			activityIndicator.IsRunning = false;
+		}
+		async void Back_Tapped(object sender, EventArgs e)
+		{
+			await Navigation.PopModalAsync();
+		}
+		async void Cart_Clicked(object sender, EventArgs e)
+		{ 
+			
+			await Navigation.PushModalAsync(new NavigationPage(new Cart()), false);
+		}
+		async void LstBook_ItemTapped(object sender, ItemTappedEventArgs e)
+		{
+			var sp = e.Item as BookDet;
+			// BILLDATE is passed as yyyy/MM/dd alongside the display string BDATE.
+			await Navigation.PushAsync(new BookDetail(sp.BILLDATE.ToString("yyyy/MM/dd"), sp.BDATE));
+
+		}
+	}
+}

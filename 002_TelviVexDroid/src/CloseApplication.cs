@@ -1,0 +1,18 @@
+using Android.OS;
+using TelviVex.Services;
+
+namespace TelviVex.Droid
+{
+    /// <summary>
+    /// Lets shared code end the app by killing its own process.
+    /// </summary>
+    public class CloseApplication : ICloseApplication
+    {
+        public void closeApplication()
+        {
+            // Ends the process at once, so no activity or service lifecycle callbacks run
+            // afterwards.
+            Process.KillProcess(Process.MyPid());
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using Android.App;
+using Android.Net;
+using Android.Content;
+using Android.Media;
+using Android.OS;
+using Android.Graphics;
+using AndroidX.Core.Content;
+using System;
+
+namespace TelviVex.Droid
+{
+    /// <summary>
+    /// Shows a notification built from the "title" and "message" extras that NotificationBroadcast
+    /// sends.
+    /// </summary>
+    [Service]
+    public  class NotificationService : IntentService
+    {
+        /// <summary>
+        /// IntentService runs this on a worker thread and stops itself when it returns.
+        /// </summary>
+        protected override void OnHandleIntent(Intent intent)
+        {
+            Intent mainActivity = new Intent(this, typeof(MainActivity));
+            NotificationManager notificationManager = NotificationManager.FromContext(this);
+
+            // If the intent has no extras, this is null and the GetString calls throw. The catch
+            // then ends the method without posting anything.
+            Bundle valuesForActivity = intent.Extras;
+
+            try
+            {
+                var stackBuilder = TaskStackBuilder.Create(this);
+                var titulo = valuesForActivity.GetString("title");
+                var message = valuesForActivity.GetString("message");
+
+                var abr = Java.Lang.Class.FromType(typeof(MainActivity));
+                // Builds the back stack from MainActivity's declared parents and then adds
+                // MainActivity. The title and message are not passed to the activity.
+                stackBuilder.AddParentStack(abr);
+                stackBuilder.AddNextIntent(mainActivity);
+                PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(0, PendingIntentFlags.OneShot);
+
+                // Channel ids are case-sensitive, so "Telvivex" is a different channel from the
+                // "TelviVex" channel used elsewhere.
+                var channelId = "Telvivex";
+                var channelName = "Android Channel";
+
+                var alertSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
+                Notification.Builder builder = null;
+
+                if ((int)Android.OS.Build.VERSION.SdkInt < 21)
+                {
+                    builder = new Notification.Builder(this)
+                            .SetSmallIcon(Resource.Drawable.ic_action_apple)
+                            .SetContentTitle(titulo)
+                            .SetContentText(message)
+                            .SetAutoCancel(true)
+                            .SetStyle(new Notification.BigTextStyle().BigText(message))
+                            .SetContentIntent(resultPendingIntent);
+
+                    notificationManager = NotificationManager.FromContext(this);
+                }
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 21 && (int)Android.OS.Build.VERSION.SdkInt < 26)
+                {
+                    builder = new Notification.Builder(this)
+                           .SetSmallIcon(Resource.Drawable.ic_action_apple)
+                           .SetContentTitle(titulo)
+                           .SetContentText(message)
+                           .SetAutoCancel(true)
+                           .SetStyle(new Notification.BigTextStyle().BigText(message))
+                           .SetContentIntent(resultPendingIntent);
+
+                    notificationManager = NotificationManager.FromContext(this);
+                }
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                {
+                    var notificationChannel = new NotificationChannel(channelId, channelName, NotificationImportance.Default);
+                    notificationChannel.EnableVibration(true);
+                    notificationChannel.SetSound(null, null);
+                    notificationChannel.ShouldShowLights();
+                    notificationChannel.EnableLights(true);
+                    notificationChannel.SetShowBadge(true);
+                    notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
+
+                    notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
+                    notificationManager.CreateNotificationChannel(notificationChannel);
+
+                    builder = new Notification.Builder(this, channelId)
+                        .SetSmallIcon(Resource.Drawable.ic_action_apple)
+                        .SetLargeIcon(BitmapFactory.DecodeResource(Application.Context.Resources, Resource.Mipmap.icon))
+                        .SetColor(ContextCompat.GetColor(this, Resource.Color.colorAccent))
+                        .SetContentTitle(titulo)
+                        .SetContentText(message)
+                        .SetAutoCancel(true)
+                        .SetStyle(new Notification.BigTextStyle().BigText(message))
+                        .SetContentIntent(resultPendingIntent);
+
+                }
+
+                if (notificationManager != null && builder != null)
+                {
+                    // Ids run from 0 to 999, so a later notification with the same id replaces the
+                    // earlier one.
+                    int notificationId = DateTime.Now.Millisecond;
+                    notificationManager.Notify(notificationId, builder.Build());
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+    }
+}
