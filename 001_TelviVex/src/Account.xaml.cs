@@ -29,7 +29,7 @@ namespace TelviVex
             {
                 var client = new HttpClient();
                 string mRoute = "unid=" + App.pDeviceId;
-                var cartlist = await client.GetStringAsync("https://orders.example//getCart.aspx?" + mRoute);
+                var cartlist = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + mRoute);
                 var list = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(cartlist);
                 // Only the first row is read. An empty array or a count outside the Int16 range
                 // throws, and the badge keeps its previous text.
@@ -44,7 +44,7 @@ namespace TelviVex
             {
                 var client = new HttpClient();
                 string mRoute = "unid=" + App.pDeviceId;
-                var chkUid = await client.GetStringAsync("https://orders.example//ChkUid.aspx?" + mRoute);
+                var chkUid = await client.GetStringAsync(App.pUrl + "/ChkUid.aspx?" + mRoute);
                 var chklist = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(chkUid);
                 // CCODE values here must match the cases in LstMenu_ItemTapped.
                 List<Tables> mList = new List<Tables>();

@@ -26,7 +26,8 @@ namespace TelviVex
                 return true;
             return Plugin.Connectivity.CrossConnectivity.Current.IsConnected;
         }
-        public const string pUrl = "https://service.example/";
+        // The service address; TELVIVEX_URL points it elsewhere (keep the closing slash).
+        public static string pUrl = Environment.GetEnvironmentVariable("TELVIVEX_URL") ?? "https://service.example/";
         public static int screenHeight = 0;
         public static int screenWidth = 0;
         public static int pAndroid_Version = 5;

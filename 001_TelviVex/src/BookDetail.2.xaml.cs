@@ -6,6 +6,12 @@ namespace TelviVex
 {
     public partial class BookDetail : ContentPage
     {
+        Label title1, cart, billno, prdname, prdcode, qty, rate, amt, remarks, status, comment;
+        ListView lstBook;
+        Frame nocart;
+        ContentView popup, bookdetails;
+        ActivityIndicator activityIndicator;
+
         /// <summary>
         /// Builds the page in code; overlays are added last to the root so they draw above the
         /// list.

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TelviVex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetail : ContentPage
     {
 		/// <summary>

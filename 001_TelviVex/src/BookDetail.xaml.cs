@@ -51,7 +51,7 @@ namespace TelviVex
                 var client = new HttpClient();
                 var queryString = "unid=" + App.pDeviceId;
 
-                var Result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await client.GetStringAsync("https://shop-api.example//getCart.aspx?" + queryString));
+                var Result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + queryString));
                 // Only the first row's CNT is read. An empty list or a count outside Int16 range
                 // throws, and the catch leaves the badge unchanged.
                 int cartCount = Int16.Parse(Result[0]["CNT"].ToString());
@@ -71,7 +71,7 @@ namespace TelviVex
                 // query-safe.
                 queryString = queryString + "&date=" + cDate;
 
-                var tBook = JsonConvert.DeserializeObject<List<BookDet>>(await client.GetStringAsync("https://shop-api.example//getBookdetail.aspx?" + queryString));
+                var tBook = JsonConvert.DeserializeObject<List<BookDet>>(await client.GetStringAsync(App.pUrl + "/getBookdetail.aspx?" + queryString));
                 lstBook.ItemsSource = tBook;
             }
             catch (Exception ex) { }

@@ -32,7 +32,7 @@ namespace TelviVex
 			{
 				HttpClient client = new HttpClient();
 				string postData = "unid=" + App.pDeviceId;
-				var jSonDt = await client.GetStringAsync("https://shop-api.example//getCart.aspx?" + postData);
+				var jSonDt = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + postData);
 				var jSonPost = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jSonDt);
 				// Only the first row's CNT field is read. short.Parse throws on values above 32767
 				// or non-numbers, and an empty array throws on [0]; the catch then leaves the
@@ -53,7 +53,7 @@ namespace TelviVex
 				HttpClient client = new HttpClient();
 				string postData = "unid=" + App.pDeviceId;
 				postData += "&option=summary";
-				var jSonDt = await client.GetStringAsync("https://shop-api.example//getBooking.aspx?" + postData);
+				var jSonDt = await client.GetStringAsync(App.pUrl + "/getBooking.aspx?" + postData);
 				var BookDt = JsonConvert.DeserializeObject<List<BookDet>>(jSonDt);
 				if (BookDt.LongCount() != 0)
 				{

@@ -9,6 +9,9 @@ namespace TelviVex
     {
         private sealed partial class z
         {
+            internal Cart root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one cart row per call, so every row gets its own views and bindings; each
             /// row's binding context is its cart item, which the bound names such as PRD_NAME and

@@ -19,6 +19,10 @@ namespace TelviVex
 		public Cart ()
 		{
 			InitializeComponent ();
+			// Rows come from z's template, as DispatchDetail builds its loader.
+			var rowLoader = new z { root = this };
+			cartView.ItemTemplate = new DataTemplate(rowLoader.LoadDataTemplate);
+			rowLoader.parentValues = new object[] { cartView.ItemTemplate, cartView, this };
 			popup.IsVisible = true;
 			activityIndicator.IsRunning = true;
 			getCart();
@@ -29,7 +33,7 @@ namespace TelviVex
 
 				string paraValue = "unid=" + App.pDeviceId;
 
-				var content = await _client.GetStringAsync("https://shop-api.example//getCartDet.aspx?" + paraValue);
+				var content = await _client.GetStringAsync(App.pUrl + "/getCartDet.aspx?" + paraValue);
 
 				_cart= JsonConvert.DeserializeObject<ObservableCollection<CartDetail>>(content);
 				if(_cart.LongCount() == 0){
@@ -58,7 +62,7 @@ namespace TelviVex
 			if (await DisplayAlert (App.pTitle, "Do you want to Confirm/Checkout Order?", "Yes", "No")) {
 				try{
 					string paraValue = "unid=" + App.pDeviceId;
-					var content = await _client.GetStringAsync("https://shop-api.example//SaveOrder.aspx?" + paraValue);
+					var content = await _client.GetStringAsync(App.pUrl + "/SaveOrder.aspx?" + paraValue);
 					var resultArray = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 					getCart();
 					DependencyService.Get<IMessage>().LongAlert("Your orders have been confirmed! Your cart is empty now");
@@ -82,7 +86,7 @@ namespace TelviVex
 				try{
 					string paraValue = "unid=" + App.pDeviceId;
 					paraValue += "&billno=" + d.BILLNO.ToString();;
-					var content = await _client.GetStringAsync("https://shop-api.example//DeleteCart.aspx?" + paraValue);
+					var content = await _client.GetStringAsync(App.pUrl + "/DeleteCart.aspx?" + paraValue);
 					var resultArray = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 					byte valRes = Byte.Parse(resultArray[0]["result"].ToString());
 
@@ -157,7 +161,7 @@ namespace TelviVex
 				paraValue += "&prd_unit=" + prd_unit.Text;
 				paraValue += "&billno=" + billno.Text;
 
-				var content = await _client.GetStringAsync("https://shop-api.example//UpdateCart.aspx?" + paraValue);
+				var content = await _client.GetStringAsync(App.pUrl + "/UpdateCart.aspx?" + paraValue);
 				var resultArray = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 				byte valRes = Byte.Parse(resultArray[0]["result"].ToString());
 				switch (valRes){

@@ -69,7 +69,7 @@ namespace TelviVex
                 string url = "unid=" + App.pDeviceId;
 
                 
-                var content = await httpClient.GetStringAsync("https://shop-api.example//getCart.aspx?" + url);
+                var content = await httpClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + url);
                 var post = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 
 
@@ -90,7 +90,7 @@ namespace TelviVex
                 string url = "unid=" + App.pDeviceId;
                 url += "&ntype=" + "I";
                 url += "&mcatg=" + cCode.ToString();
-                var content = await httpClient.GetStringAsync("https://shop-api.example//getCategory.aspx?" + url);
+                var content = await httpClient.GetStringAsync(App.pUrl + "/getCategory.aspx?" + url);
 
                 var post = JsonConvert.DeserializeObject<List<Tables>>(content);
                 // Kept apart from ItemsSource so filtering always works from the full fetched

@@ -37,7 +37,7 @@ namespace TelviVex
                 List<Dictionary<string, object>> dynamiclist;
                 // Any network or parse failure is swallowed below, leaving the badge text
                 // unchanged.
-                string res = await StrClient.GetStringAsync("https://orders.example//getCart.aspx?" + content);
+                string res = await StrClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + content);
                 dynamiclist = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(res);
                 // Expects a non-empty array whose first row has CNT; short.Parse throws above
                 // 32767, which the catch also hides.
@@ -55,7 +55,7 @@ namespace TelviVex
                 string content = "unid=" + App.pDeviceId;
                 content += "&option=summary";
                 List<DispDet> StrDetail;
-                string res = await StrClient.GetStringAsync("https://orders.example//getDispatch.aspx?" + content);
+                string res = await StrClient.GetStringAsync(App.pUrl + "/getDispatch.aspx?" + content);
                 StrDetail = JsonConvert.DeserializeObject<List<DispDet>>(res);
                 // An empty array shows the no-dispatch frame instead of the list; a null result
                 // throws and shows neither.

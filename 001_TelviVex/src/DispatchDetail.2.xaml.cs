@@ -4,19 +4,14 @@ using Xamarin.Forms.Xaml;
 
 namespace TelviVex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DispatchDetail : ContentPage
     {
-        /// <summary>
-        /// Builds the whole page in code; the private InitializeComponent below replaces the
-        /// XAML-generated one.
-        /// </summary>
-        public DispatchDetail()
-        {
-            InitializeComponent();
-
-           
-        }
+        Label title1, cart, par_name, billdate, of1, of2, of3, of4, of5, of6, of7, of8, of9, of10, narration;
+        ListView lstDisp;
+        Frame nocart;
+        ActivityIndicator activityIndicator;
+        ContentView popup;
+        DataTemplate dt;
 
         /// <summary>
         /// Labels assigned here are the fields that other members fill in.
@@ -183,10 +178,8 @@ namespace TelviVex
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None
             };
-            var itemTemplateLoader = new DispatchItemTemplate { root = this };
-            var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, lstDisp, contentStack, rootLayout, this };
-            lstDisp.ItemTemplate = itemTemplate;
+            LoadDataTemplate();
+            lstDisp.ItemTemplate = dt;
             contentStack.Children.Add(lstDisp);
 
             var narrationStack = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };

@@ -52,7 +52,7 @@ namespace TelviVex
             try
             {
                 var cClient = new HttpClient();
-                var cContenResulttString = cClient.GetStringAsync("https://api.service.example/" + "/getCart.aspx?" + "unid=" + App.pDeviceId);
+                var cContenResulttString = cClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + "unid=" + App.pDeviceId);
                 var cDeviceData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await cContenResulttString);
                 // Only the first row's CNT is read. An empty list, a missing key or a value
                 // outside the Int16 range throws, and the catch leaves the cart label unchanged.
@@ -73,7 +73,7 @@ namespace TelviVex
             try
             {
                 var cClient = new HttpClient();
-                var cContenResulttString = cClient.GetStringAsync("https://api.service.example/" + "/getDisptachDet.aspx?" +
+                var cContenResulttString = cClient.GetStringAsync(App.pUrl + "/getDisptachDet.aspx?" +
                                                                       "unid=" + App.pDeviceId + "&option=detail" + "&vchkey=" + this.cVchKey);
 
                 var cDeviceData = JsonConvert.DeserializeObject<List<DispDet>>(await cContenResulttString);

@@ -32,7 +32,7 @@ namespace TelviVex
 
                 string parms = "unid=" + App.pDeviceId;
               
-                var uri = new Uri("https://ledger-service.example//getLedger.aspx?" + parms);
+                var uri = new Uri(App.pUrl + "/getLedger.aspx?" + parms);
             var json = await httpClient.GetStringAsync(uri);
 
                 var data1 = JsonConvert.DeserializeObject<List<LedgerDet>>(json);

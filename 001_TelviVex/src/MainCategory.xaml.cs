@@ -31,7 +31,7 @@ namespace TelviVex
             try
             {
                 HttpClient client = new HttpClient();
-                string surl = "https://shopapi.example//getCart.aspx?";
+                string surl = App.pUrl + "/getCart.aspx?";
                 surl += "unid=" + App.pDeviceId;
 
                 var sresult = await client.GetStringAsync(surl);
@@ -60,7 +60,7 @@ namespace TelviVex
             try
             {
                 HttpClient client = new HttpClient();
-                string surl = "https://shopapi.example//getMainCatg.aspx?";
+                string surl = App.pUrl + "/getMainCatg.aspx?";
                 surl += "unid=" + App.pDeviceId;
                 surl += "&ntype=" + "I";
 

@@ -44,7 +44,7 @@ namespace TelviVex
                 string strUrl = "unid=" + App.pDeviceId;
 
                 HttpClient httpClient = new HttpClient();
-                string jsonResponse = await httpClient.GetStringAsync("https://shop.example//getCart.aspx?" + strUrl);
+                string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + strUrl);
 
                 List<Dictionary<string, object>> deserializedCart = new List<Dictionary<string, object>>(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonResponse));
 
@@ -63,7 +63,7 @@ namespace TelviVex
         {
             HttpClient httpClient = new HttpClient();
 
-            string jsonResponse = await httpClient.GetStringAsync("https://shop.example//getCDet.aspx?");
+            string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCDet.aspx?");
 
             var deserializedCompany = JsonConvert.DeserializeObject<List<Company>>(jsonResponse);
 

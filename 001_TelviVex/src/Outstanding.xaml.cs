@@ -33,7 +33,7 @@ namespace TelviVex
             {
                 var httpClient = new HttpClient();
                 var strParameter = "unid=" + App.pDeviceId;
-                var Response = await httpClient.GetStringAsync("https://service.example//getOs.aspx?" + strParameter);
+                var Response = await httpClient.GetStringAsync(App.pUrl + "/getOs.aspx?" + strParameter);
 
                 List<DispDet> ListDisp = JsonConvert.DeserializeObject<List<DispDet>>(Response);
                 lstOs.ItemsSource = ListDisp;

@@ -2,46 +2,10 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using TelviVex.NodeModels;
-using TelviVex.DataModels;
-using Xamarin.Essentials;
-using TelviVex.ActivityIndicator;
-using TelviVex.Poppup;
-using TelviVex.PublicData;
-
 namespace TelviVex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PDetail : ContentPage
     {
-
-        /// <summary>
-        /// The labels below all share App.pDetail as their binding context, so its value at
-        /// construction time is what they show. Replacing App.pDetail later does not rebind them.
-        /// </summary>
-        public PDetail()
-        {
-            InitializeComponent();
-
-            label2.Text = "CATEGORY ";
-
-            label3.Text = "SUB CATEGORY ";
-
-            label8.Text = "HSN CODE ";
-       
-
-            Label1.BindingContext = App.pDetail;
-
-            CatLbl.BindingContext = App.pDetail;
-
-            SubLbl.BindingContext = App.pDetail;
-
-            Label2.BindingContext = App.pDetail;
-
-            StockLbl.BindingContext = App.pDetail;
-
-            RateLbl.BindingContext = App.pDetail;
-        }
 
         /// <summary>
         /// Checks page resources first and falls back to application resources. The fallback uses
@@ -259,103 +223,6 @@ namespace TelviVex
             page.Children.Add(table);
             page.Children.Add(buttons);
             return page;
-        }
-
-
-        /// <summary>
-        /// Size is checked first; if it is empty the notice popup is shown. If size is set but
-        /// color is empty, or App.pDetailList is null, the handler returns silently, with no notice
-        /// and no navigation.
-        /// </summary>
-        async void Button_Clicked_2(object sender, EventArgs args)
-        {
-
-            if (!string.IsNullOrEmpty(SizeLbl.Text))
-            {
-                if (!string.IsNullOrEmpty(ColorLbl.Text))
-                {
-                    if (App.pDetailList != null)
-                    {
-
-                        // The progress page becomes the detail before the awaited call, so the
-                        // product page is gone while the request runs.
-                        TelviVex.ActivityIndicator.ProgressBar ui = new ActivityIndicator.ProgressBar();
-                        app.rootPage.Detail = ui;
-
-
-                        // Differs from the Specification handler only in calling AddToCart instead
-                        // of AddToCartB. Nothing here catches an exception from this call, so a
-                        // failure propagates out of an async void handler.
-                        var mdt = await DataBaseRepos.AddToCart("s", App.pDetailList, App.pStoreItems.Branch, App.pStoreItems.orgId);
-                        if (mdt != null)
-                        {
-                            // Only a returnMsg of exactly "1" triggers adcart1. Any other value,
-                            // and a null result, skips it.
-                            if (mdt.returnMsg == "1")
-                            {
-                                await DataBaseRepos.adcart1(App.pStoreItems.orgId);
-                            }
-
-                        }
-                        // The cart page is opened whether the add succeeded, failed or returned
-                        // null, and it replaces the progress page set above.
-                        app.rootPage.Detail = new PShoppingCart();
-                    }
-                }
-
-            }
-            else
-            {
-
-                await Navigation.PushPopupAsync(new AttentionPopupPage());
-            }
-        }
-
-        /// <summary>
-        /// Same flow as Button_Clicked_2 but through AddToCartB. The whole body sits in an empty
-        /// catch, so any exception is swallowed after the progress page may already be showing.
-        /// </summary>
-        async void Button_Clicked(object sender, EventArgs args)
-        {
-            try
-            {
-                if (!string.IsNullOrEmpty(SizeLbl.Text))
-                {
-                    if (!string.IsNullOrEmpty(ColorLbl.Text))
-                    {
-
-                        if (App.pDetailList != null)
-                        {
-
-                            TelviVex.ActivityIndicator.ProgressBar ui = new ActivityIndicator.ProgressBar();
-                            app.rootPage.Detail = ui;
-
-                            var mdt = await DataBaseRepos.AddToCartB("s", App.pDetailList, App.pStoreItems.Branch, App.pStoreItems.orgId);
-
-                            if (mdt != null)
-                            {
-                                if (mdt.returnMsg == "1")
-                                {
-                                    await DataBaseRepos.adcart1(App.pStoreItems.orgId);
-                                }
-
-                            }
-                            // Reached after every completed call, whatever mdt held, so the cart
-                            // opens even when nothing was added.
-                            app.rootPage.Detail = new PShoppingCart();
-                        }
-
-                    }
-                }
-                else
-                {
-
-                    await Navigation.PushPopupAsync(new AttentionPopupPage());
-                }
-            }
-            catch (Exception)
-            {
-            }
         }
     }
 }

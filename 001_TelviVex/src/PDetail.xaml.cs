@@ -64,6 +64,8 @@ namespace TelviVex
         {
             try
             {
+                cview.ItemTemplate = new DataTemplate(LoadDataTemplate);
+                cview1.ItemTemplate = new DataTemplate(LoadImageCell);
                 cview.ItemsSource = _product;
                 // The code match ignores case. If several products match, the last one decides the
                 // selected card and the title.
@@ -186,7 +188,7 @@ namespace TelviVex
                 // field.
                 HttpClient _client = new HttpClient();
                 string par = "unid=" + App.pDeviceId;
-                string uri = App.webUrl + "/getCart.aspx?" + par;
+                string uri = App.pUrl + "/getCart.aspx?" + par;
                 string content = await _client.GetStringAsync(uri);
 
                 List<Dictionary<string, object>> returnData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
@@ -295,7 +297,7 @@ namespace TelviVex
                         par = par + "&rate=" + Uri.EscapeDataString(rate.Text ?? "");
                         par = par + "&prd_code=" + Uri.EscapeDataString(prdcode.Text ?? "");
                         par = par + "&prd_unit=" + Uri.EscapeDataString(prd_unit.Text ?? "");
-                        string uri = App.webUrl + "/SaveCart.aspx?" + par;
+                        string uri = App.pUrl + "/SaveCart.aspx?" + par;
                         var content = await _client.GetStringAsync(uri);
 
                         List<Dictionary<string, object>> returnData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);

@@ -41,7 +41,7 @@ namespace TelviVex
             {
                 HttpClient http = new HttpClient();
                 string wUrl="unid=" + App.pDeviceId;
-                var result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await http.GetStringAsync($"https://shopapi.example//getCart.aspx?{wUrl}"));
+                var result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await http.GetStringAsync($"{App.pUrl}/getCart.aspx?{wUrl}"));
                 // The count must fit in a short; any parse or network failure leaves the badge
                 // unchanged.
                 int cnt = short.Parse(result[0]["CNT"].ToString());
@@ -67,7 +67,7 @@ namespace TelviVex
                 string wUrl = "unid=" + App.pDeviceId;
                 wUrl+= "&ntype=" + cType;
                 wUrl+= "&subcatg=" + cCode.ToString();
-                var productL = JsonConvert.DeserializeObject<List<ProductDet>>(await http.GetStringAsync( $"https://shopapi.example//getPrdList.aspx?{wUrl}"));
+                var productL = JsonConvert.DeserializeObject<List<ProductDet>>(await http.GetStringAsync( $"{App.pUrl}/getPrdList.aspx?{wUrl}"));
                 // _product holds the same item objects as productL, so PIMG set below also shows
                 // in the bound list; searches filter _product.
                 _product = new ObservableCollection<ProductDet>(productL);

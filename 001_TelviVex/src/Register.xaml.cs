@@ -88,7 +88,7 @@ namespace TelviVex
                 Url = Url + "&par_add3=" + Uri.EscapeDataString(par_add3.Text ?? "");
                 Url = Url + "&telno=" + Uri.EscapeDataString(telno.Text ?? "");
                 Url = Url + "&gstin=" + Uri.EscapeDataString(gstin.Text ?? "");
-                var result = await _client.GetStringAsync(@"https://portal.example//Register.aspx?" + Url);
+                var result = await _client.GetStringAsync(App.pUrl + "/Register.aspx?" + Url);
                 activityIndicator.IsRunning = false;
                 // The reply is expected to be a JSON array of objects; ChkStatus reads only the
                 // first element.
@@ -208,7 +208,7 @@ namespace TelviVex
 
             ((Button)sender).IsEnabled = false;
 
-            var result = await _client.GetStringAsync(@"https://portal.example//chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
+            var result = await _client.GetStringAsync(App.pUrl + "/chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
             List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
 
             byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
@@ -255,7 +255,7 @@ namespace TelviVex
         {
 
             ((Button)sender).IsEnabled = false;
-            var result = await _client.GetStringAsync(@"https://portal.example//ResendOtp.aspx?unid=" + App.pDeviceId);
+            var result = await _client.GetStringAsync(App.pUrl + "/ResendOtp.aspx?unid=" + App.pDeviceId);
             List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
             byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
             if (ResultId == 1) //OTP Resent.
@@ -285,7 +285,7 @@ namespace TelviVex
             {
                 try
                 {
-                    var result = await _client.GetStringAsync(@"https://portal.example//ChkUid.aspx?unid=" + App.pDeviceId);
+                    var result = await _client.GetStringAsync(App.pUrl + "/ChkUid.aspx?unid=" + App.pDeviceId);
                     List<Dictionary<string, object>> getDashData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
                     byte ResultId = byte.Parse(getDashData[0]["result"].ToString());
                     // On approval the stored name comes from the server reply, not from the form,
@@ -322,7 +322,7 @@ namespace TelviVex
                 {
                     // The server removes this device's registration; only a success result brings
                     // the empty form back.
-                    var result = await _client.GetStringAsync(@"https://portal.example/DeleteRegister.aspx?unid=" + App.pDeviceId);
+                    var result = await _client.GetStringAsync(App.pUrl + "DeleteRegister.aspx?unid=" + App.pDeviceId);
                     List<Dictionary<string, object>> getDashData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
                     byte ResultId = byte.Parse(getDashData[0]["result"].ToString());
                     if (ResultId == 1) //Delete Success

@@ -32,7 +32,7 @@ namespace TelviVex
             {
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                 string uri = "unid=" + App.pDeviceId;
-                var HttpUri = "https://shop-api.example//getCart.aspx?" + uri;
+                var HttpUri = App.pUrl + "/getCart.aspx?" + uri;
                 var res = await client.GetStringAsync(HttpUri);
                 List<Dictionary<string, object>> ret = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(res);
                 // The count comes from the CNT field of the first row only; any failure leaves the
@@ -62,7 +62,7 @@ namespace TelviVex
                 string uri = "unid=" + App.pDeviceId;
                 // Escaping keeps spaces or '&' in the phrase from breaking the query string.
                 uri = uri + "&cnd=" + Uri.EscapeDataString(searchText.Text);
-                var HttpUri = "https://shop-api.example//Miscsearch.aspx?" + uri;
+                var HttpUri = App.pUrl + "/Miscsearch.aspx?" + uri;
                 var res = await client.GetStringAsync(HttpUri);
                 List<ProductDet> ret = JsonConvert.DeserializeObject<List<ProductDet>>(res);
                 if (ret.LongCount() > 0)

@@ -58,7 +58,7 @@ namespace TelviVex
                 HttpClient client = new HttpClient();
                 string URL = "unid=" + App.pDeviceId;
 
-                var GetCart = await client.GetStringAsync("https://shopapi1.example//getCart.aspx?" + URL);
+                var GetCart = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + URL);
                 var listCSales = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(GetCart);
                 // Count comes from the first row's CNT; on any error the badge keeps its previous
                 // text.
@@ -82,7 +82,7 @@ namespace TelviVex
                 URL = URL + "&ntype=I";
                 URL = URL + "&category=" + cCode.ToString();
 
-                var GetCategory = await client.GetStringAsync("https://shopapi1.example//getSubCategory.aspx?" + URL);
+                var GetCategory = await client.GetStringAsync(App.pUrl + "/getSubCategory.aspx?" + URL);
                 var listcategory = JsonConvert.DeserializeObject<List<Tables>>(GetCategory);
                 // Keeps the full list so each search filters from all entries, not from the last
                 // result.

@@ -37,7 +37,7 @@ namespace TelviVex.Droid
         public async override void OnNewToken(string p0)
         {
             HttpClient client = new HttpClient();
-            string stringUrl = "https://push-backend.example/UpdateRegId.aspx?";
+            string stringUrl = App.pUrl + "UpdateRegId.aspx?";
 
             stringUrl = stringUrl + "unid=" + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
             stringUrl = stringUrl + "&regid=" + p0;

@@ -119,7 +119,7 @@ namespace TelviVex.Droid
 
             System.Net.Http.HttpClient client;
 
-            string stringUrl = "https://push-backend.example/UpdateRegId.aspx?";
+            string stringUrl = App.pUrl + "UpdateRegId.aspx?";
             List<Dictionary<string, object>> PessoaResult;
 
             try
