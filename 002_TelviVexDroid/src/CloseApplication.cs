@@ -1,6 +1,8 @@
 using Android.OS;
 using TelviVex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TelviVex.Droid.CloseApplication))]
+
 namespace TelviVex.Droid
 {
     /// <summary>

@@ -13,6 +13,7 @@ using TelviVex.Services;
 
 [assembly: UsesPermission(Android.Manifest.Permission.Camera)]
 [assembly: UsesPermission(Android.Manifest.Permission.ReadExternalStorage)]
+[assembly: Xamarin.Forms.Dependency(typeof(TelviVex.Droid.MessageAndroid))]
 
 namespace TelviVex.Droid
 {
@@ -116,6 +117,8 @@ namespace TelviVex.Droid
         public async  void OnSuccess(Java.Lang.Object result)
         {
             var regId = result.Class.GetMethod("getToken").Invoke(result).ToString();
+            // Register sends this token with the registration.
+            App.pRegid = regId;
 
             System.Net.Http.HttpClient client;
 

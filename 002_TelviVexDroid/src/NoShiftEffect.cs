@@ -2,6 +2,9 @@ using Android.Views;
 using Xamarin.Forms.Platform.Android;
 using BottomNavigationView = Google.Android.Material.BottomNavigation.BottomNavigationView;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("telvivex")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(TelviVex.Droid.NoShiftEffect), "NoShiftEffect")]
+
 namespace TelviVex.Droid
 {
     /// <summary>

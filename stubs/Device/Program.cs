@@ -1,0 +1,87 @@
+// The stand-in device's console: starts the app, prints the screen, reads one input line at a time.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Firebase.Messaging;
+
+namespace Device
+{
+    public static class Program
+    {
+        const string Help = "input: N | tap TEXT | type N|FIELD = TEXT | tab NAME | swipe next|prev | back | yes | no | wait SECONDS"
+            + " | push TITLE|MESSAGE | pushn TITLE|MESSAGE | broadcast TITLE|MESSAGE | newtoken | show | help | quit";
+
+        public static void Main()
+        {
+            var phone = Phone.Start();
+            Console.WriteLine(Help);
+            Console.Write(phone.Screen());
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            {
+                try
+                {
+                    Do(phone, line.Trim());
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("! " + e.Message);
+                }
+                Console.Write(phone.Screen());
+            }
+        }
+
+        static void Do(Phone phone, string line)
+        {
+            var space = line.IndexOf(' ');
+            var verb = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            var parts = rest.Split('|', 2);
+            switch (verb.ToLowerInvariant())
+            {
+                case "tap": phone.Tap(rest); break;
+                case "type":
+                    var eq = rest.IndexOf('=');
+                    phone.Type(rest.Substring(0, eq).Trim(), rest.Substring(eq + 1).Trim());
+                    break;
+                case "tab": phone.SelectTab(rest); break;
+                case "swipe": phone.Swipe(rest != "prev"); break;
+                case "back":
+                    if (!phone.Back())
+                    {
+                        Console.WriteLine("(the app's activity closed)");
+                        Environment.Exit(0);
+                    }
+                    break;
+                case "yes": case "ok": phone.Answer(true); break;
+                case "no": phone.Answer(false); break;
+                case "wait": Phone.Loop.PumpUntil(() => false, (int)(double.Parse(rest) * 1000)); break;
+                case "push":
+                    FirebaseMessagingService.Deliver(new RemoteMessage(new Dictionary<string, string> { ["title"] = parts[0], ["message"] = parts.Length > 1 ? parts[1] : "" }));
+                    phone.Pump();
+                    break;
+                case "pushn":
+                    FirebaseMessagingService.Deliver(new RemoteMessage(new Dictionary<string, string>(),
+                        new RemoteMessage.Notification { Title = parts[0], Body = parts.Length > 1 ? parts[1] : "" }));
+                    phone.Pump();
+                    break;
+                case "broadcast":
+                    var intent = new Android.Content.Intent("com.google.android.c2dm.intent.RECEIVE");
+                    intent.PutExtra("title", parts[0]);
+                    intent.PutExtra("message", parts.Length > 1 ? parts[1] : "");
+                    AndroidHost.SendBroadcast(intent);
+                    phone.Pump();
+                    break;
+                case "newtoken": Firebase.Iid.FirebaseInstanceId.Instance.RotateToken(); phone.Pump(); break;
+                case "show": phone.Pump(); break;
+                case "help": Console.WriteLine(Help); break;
+                default:
+                    if (int.TryParse(verb, out _))
+                        phone.Tap(verb);
+                    else
+                        Console.WriteLine(Help);
+                    break;
+            }
+        }
+    }
+}
