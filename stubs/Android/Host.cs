@@ -167,6 +167,9 @@ namespace Xamarin.Forms.Platform.Android
         public HeadlessPlatform(Application application)
         {
             Application = application;
+            if (Current != null)
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(Current, "Xamarin.SendAlert");
+            global::Android.App.AndroidHost.Alerts.Clear();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => global::Android.App.AndroidHost.Alerts.Add(args));
             application.SendStart();
             Refresh();
@@ -224,7 +227,7 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>The bottom tab bar of an attached effect's container, if any.</summary>
         public static global::Google.Android.Material.BottomNavigation.BottomNavigationView TabBar(Element element) =>
-            element.Effects.OfType<RoutingEffect>().Select(e => typeof(RoutingEffect).GetProperty("Inner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(e))
+            element.Effects.OfType<RoutingEffect>().Select(e => typeof(RoutingEffect).GetField("Inner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(e))
                 .OfType<PlatformEffect>().Select(e => (e.Container?.GetChildAt(0) as global::Android.Views.ViewGroup)?.GetChildAt(1))
                 .OfType<global::Google.Android.Material.BottomNavigation.BottomNavigationView>().FirstOrDefault();
     }

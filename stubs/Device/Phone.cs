@@ -18,6 +18,7 @@ namespace Device
     {
         readonly List<(string Text, Action Act, Element Target)> items = new List<(string, Action, Element)>();
         int toastsSeen;
+        bool inRow;
 
         public static Phone Start()
         {
@@ -86,6 +87,9 @@ namespace Device
                     if (!string.IsNullOrWhiteSpace(shown))
                         text.AppendLine(indent + shown);
                     return;
+                case Image image when inRow:
+                    text.AppendLine(indent + "<" + Describe(image) + ">");
+                    return;
                 case Entry entry:
                     Add(text, indent, $"Entry <{entry.Placeholder}>: {entry.Text}", null, entry);
                     return;
@@ -105,8 +109,10 @@ namespace Device
                         var index = i;
                         var cell = cells[i];
                         var row = new StringBuilder();
+                        inRow = true;
                         if (cell is ViewCell viewCell)
                             Walk(viewCell.View, row, indent + "    ");
+                        inRow = false;
                         Add(text, indent, "Row " + (i + 1) + ": " + string.Join(" | ", row.ToString().Split('\n').Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("["))),
                             () => list.NotifyRowTapped(index, cell), list);
                         foreach (var line in row.ToString().Split('\n').Where(l => l.Trim().StartsWith("[")))

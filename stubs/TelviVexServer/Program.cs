@@ -16,8 +16,10 @@ namespace TelviVexServer
         /// <summary>The app, ready to run; tests start it on 127.0.0.1 with port 0.</summary>
         public static WebApplication Build(string[] args, string dataFile = null)
         {
-            var app = WebApplication.CreateBuilder(args).Build();
+            var builder = WebApplication.CreateBuilder(args);
             var service = new Service(JsonNode.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"))).AsObject());
+            builder.Services.AddSingleton(service);
+            var app = builder.Build();
             app.Run(async context =>
             {
                 // Repeated slashes are harmless: only the last path part names the call.
@@ -50,7 +52,7 @@ namespace TelviVexServer
     public class Service
     {
         readonly JsonObject data;
-        readonly Dictionary<string, Registration> registrations = new();
+        public readonly Dictionary<string, Registration> registrations = new();
         readonly Dictionary<string, List<JsonObject>> carts = new();
         readonly Dictionary<string, List<JsonObject>> orders = new();
         public readonly Dictionary<string, string> PushTokens = new();
