@@ -117,7 +117,7 @@ namespace TelviVex
 			Button btn = (Button)sender;
 			var d = btn.CommandParameter as CartDetail;
 			cDet = d;
-			prdcode.Text = d.PRD_NAME;
+			prdcode.Text = d.PRD_CODE;
 			prdname.Text = d.PRD_NAME;
 			prd_unit.Text = d.PRD_UNIT;
 			billno.Text = d.BILLNO.ToString();

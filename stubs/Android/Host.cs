@@ -171,6 +171,13 @@ namespace Xamarin.Forms.Platform.Android
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(Current, "Xamarin.SendAlert");
             global::Android.App.AndroidHost.Alerts.Clear();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => global::Android.App.AndroidHost.Alerts.Add(args));
+            // As Android's platform does, a new MainPage drops the modal pages shown over the old one.
+            application.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    while (application.MainPage.Navigation.ModalStack.Count > 0)
+                        application.MainPage.Navigation.PopModalAsync(false);
+            };
             application.SendStart();
             Refresh();
         }

@@ -237,7 +237,8 @@ namespace TelviVexServer
             var images = p["IMAGES"].AsArray().Select(i => (string)i).ToList();
             row.Remove("IMAGES");
             row.Remove("NEW");
-            row["IMG"] = row["TIMG"] = images.FirstOrDefault() ?? "";
+            row["IMG"] = images.FirstOrDefault() ?? "";
+            row["TIMG"] = images.FirstOrDefault() ?? "";
             for (var i = 1; i <= 3; i++)
             {
                 row["IMG" + i] = i < images.Count ? images[i] : "";
