@@ -14,6 +14,7 @@ namespace Device
         public static void Main()
         {
             var phone = Phone.Start();
+            phone.Pump(1000);
             Console.WriteLine(Help);
             Console.Write(phone.Screen());
             string line;
@@ -27,6 +28,8 @@ namespace Device
                 {
                     Console.WriteLine("! " + e.Message);
                 }
+                // Lets the service's answers arrive before the screen is shown.
+                phone.Pump(1000);
                 Console.Write(phone.Screen());
             }
         }
