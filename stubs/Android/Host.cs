@@ -182,10 +182,13 @@ namespace Xamarin.Forms.Platform.Android
             Refresh();
         }
 
+        /// <summary>The root of what the user sees: the top modal, else MainPage.</summary>
+        public Page ShownRoot => Application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? Application.MainPage;
+
         /// <summary>The page the user sees: the top modal, else MainPage, down through tabs and navigation.</summary>
         public Page FindShownPage()
         {
-            var page = Application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? Application.MainPage;
+            var page = ShownRoot;
             while (page is IPageContainer<Page> container && container.CurrentPage != null)
                 page = container.CurrentPage;
             return page;
@@ -194,11 +197,12 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Enables every element, attaches effects and sends Appearing/Disappearing when the shown page changed.</summary>
         public void Refresh()
         {
-            var root = Application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? Application.MainPage;
-            if (root != null)
+            if (Application.MainPage != null)
+            {
                 Enable(Application.MainPage);
-            foreach (var modal in Application.MainPage?.Navigation.ModalStack ?? Enumerable.Empty<Page>())
-                Enable(modal);
+                foreach (var modal in Application.MainPage.Navigation.ModalStack)
+                    Enable(modal);
+            }
             var shown = FindShownPage();
             if (shown == ShownPage)
                 return;

@@ -31,6 +31,7 @@ namespace Device
         public static MainLoop Loop => AndroidHost.Loop;
         public Page Shown => HeadlessPlatform.Current.FindShownPage();
         AlertArguments Alert => AndroidHost.Alerts.FirstOrDefault();
+        TabbedPage Tabs => Shown?.Parent?.Parent as TabbedPage ?? Shown?.Parent as TabbedPage;
 
         public void Pump(int quietMs = 300) => Loop.Pump(quietMs);
         public bool WaitFor(Func<bool> condition, int timeoutMs = 10000) => Loop.PumpUntil(condition, timeoutMs);
@@ -42,7 +43,7 @@ namespace Device
             var text = new StringBuilder();
             var page = Shown;
             text.AppendLine("== " + page?.Title + " ==");
-            var tabs = page?.Parent?.Parent as TabbedPage ?? page?.Parent as TabbedPage;
+            var tabs = Tabs;
             if (tabs != null)
             {
                 var labeled = HeadlessPlatform.TabBar(tabs)?.LabelVisibilityMode == Google.Android.Material.BottomNavigation.LabelVisibilityMode.LabelVisibilityLabeled;
@@ -128,7 +129,7 @@ namespace Device
                     break;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
-                Walk(child, text, indent + (element is Layout ? "" : ""));
+                Walk(child, text, indent);
         }
 
         static string Describe(View view) => view switch
@@ -180,9 +181,8 @@ namespace Device
         /// <summary>The hardware back key; false when Android would close the activity.</summary>
         public bool Back()
         {
-            var app = Application.Current;
-            var root = app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
-            var handled = root.SendBackButtonPressed() || root != app.MainPage;
+            var root = HeadlessPlatform.Current.ShownRoot;
+            var handled = root.SendBackButtonPressed() || root != Application.Current.MainPage;
             Pump();
             return handled;
         }
@@ -197,8 +197,7 @@ namespace Device
 
         public void SelectTab(string title)
         {
-            var page = Shown;
-            var tabs = page?.Parent?.Parent as TabbedPage ?? page?.Parent as TabbedPage ?? (TabbedPage)Application.Current.MainPage;
+            var tabs = Tabs ?? (TabbedPage)Application.Current.MainPage;
             tabs.CurrentPage = tabs.Children.First(t => t.Title.Equals(title, StringComparison.OrdinalIgnoreCase));
             Pump();
         }
