@@ -76,11 +76,16 @@ namespace Android.App
     /// <summary>The main thread: work posted to it runs when the host pumps the queue.</summary>
     public class MainLoop : SynchronizationContext
     {
-        readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+        readonly BlockingCollection<(SendOrPostCallback, object, bool)> queue = new BlockingCollection<(SendOrPostCallback, object, bool)>();
 
         public Thread Thread { get; private set; }
 
-        public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+        bool ticking;
+
+        public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state, ticking && Thread.CurrentThread == Thread));
+
+        /// <summary>Posts a timer's tick: it and the work it posts run as any work, but do not keep Pump from seeing the queue quiet.</summary>
+        public void PostTick(SendOrPostCallback d) => queue.Add((d, null, true));
 
         public override void Send(SendOrPostCallback d, object state)
         {
@@ -99,12 +104,17 @@ namespace Android.App
             Pump(0);
         }
 
-        /// <summary>Runs queued work until none has come for quietMs milliseconds.</summary>
+        /// <summary>Runs queued work until none but timer ticks has come for quietMs milliseconds.</summary>
         public void Pump(int quietMs = 300)
         {
-            while (queue.TryTake(out var work, quietMs))
+            var quietAt = DateTime.UtcNow.AddMilliseconds(quietMs);
+            while (queue.TryTake(out var work, Math.Max(0, (int)(quietAt - DateTime.UtcNow).TotalMilliseconds)))
             {
-                work.Item1(work.Item2);
+                ticking = work.Item3;
+                try { work.Item1(work.Item2); }
+                finally { ticking = false; }
+                if (!work.Item3)
+                    quietAt = DateTime.UtcNow.AddMilliseconds(quietMs);
                 Xamarin.Forms.Platform.Android.HeadlessPlatform.Current?.Refresh();
             }
             Xamarin.Forms.Platform.Android.HeadlessPlatform.Current?.Refresh();
@@ -267,12 +277,15 @@ namespace Xamarin.Forms.Platform.Android
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
+            // As Android's handler: the next tick is scheduled only after the callback returned true.
             Timer timer = null;
-            timer = new Timer(_ => Loop.Post(__ =>
+            timer = new Timer(_ => Loop.PostTick(__ =>
             {
-                if (!callback())
+                if (callback())
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                else
                     timer.Dispose();
-            }, null), null, interval, interval);
+            }), null, interval, Timeout.InfiniteTimeSpan);
         }
 
         public Ticker CreateTicker() => new NoTicker();

@@ -1,6 +1,9 @@
-// The stand-in device's console: starts the app, prints the screen, reads one input line at a time.
+// The stand-in device's console: starts the app, prints the screen, reads one input line at a time
+// on its own thread while the main loop keeps running, as a phone's does.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using Android.App;
 using Firebase.Messaging;
 
@@ -17,8 +20,17 @@ namespace Device
             phone.Pump(1000);
             Console.WriteLine(Help);
             Console.Write(phone.Screen());
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string read;
+                while ((read = Console.ReadLine()) != null)
+                    lines.Add(read);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            while (Phone.Loop.PumpUntil(() => lines.Count > 0 || lines.IsCompleted, int.MaxValue)
+                && lines.TryTake(out line) && line.Trim() != "quit")
             {
                 try
                 {
