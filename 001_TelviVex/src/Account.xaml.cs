@@ -50,11 +50,11 @@ namespace TelviVex
                 List<Tables> mList = new List<Tables>();
                 mList.Add(new Tables() { CCODE = 1, NAME = "Booking" });
                 mList.Add(new Tables() { CCODE = 2, NAME = "Dispatch" });
-                // Only a value of exactly 1 adds the entry. A missing or unparsable flag throws
-                // before ItemsSource is set, so even Booking and Dispatch are not shown.
-                if (Byte.Parse(chklist[0]["outstand"].ToString()) == 1)
+                // Only a value of exactly 1 adds the entry. A missing or other flag leaves it out,
+                // and Booking and Dispatch are shown either way.
+                if (chklist[0].TryGetValue("outstand", out var outstand) && outstand?.ToString() == "1")
                     mList.Add(new Tables() { CCODE = 3, NAME = "Outstanding" });
-                if (Byte.Parse(chklist[0]["ledger"].ToString()) == 1)
+                if (chklist[0].TryGetValue("ledger", out var ledger) && ledger?.ToString() == "1")
                     mList.Add(new Tables() { CCODE = 4, NAME = "Ledger" });
                 lstMenu.ItemsSource = mList;
             }

@@ -74,7 +74,10 @@ namespace TelviVex
                 var tBook = JsonConvert.DeserializeObject<List<BookDet>>(await client.GetStringAsync(App.pUrl + "/getBookdetail.aspx?" + queryString));
                 lstBook.ItemsSource = tBook;
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
+            }
 
             // This sits after the try/catch, so the loading overlay is hidden whether the fetch
             // succeeded or threw. On failure the list keeps whatever it showed before.

@@ -64,9 +64,15 @@ namespace TelviVex
 					string paraValue = "unid=" + App.pDeviceId;
 					var content = await _client.GetStringAsync(App.pUrl + "/SaveOrder.aspx?" + paraValue);
 					var resultArray = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
+					byte valRes = Byte.Parse(resultArray[0]["result"].ToString());
 					getCart();
-					DependencyService.Get<IMessage>().LongAlert("Your orders have been confirmed! Your cart is empty now");
+					if (valRes == 1){
+						DependencyService.Get<IMessage>().LongAlert("Your orders have been confirmed! Your cart is empty now");
+					}else{
+						DependencyService.Get<IMessage>().LongAlert("Some Issue. Please try again.");
+					}
 				}catch(Exception ex){
+					await DisplayAlert(App.pTitle, ex.Message, "Ok");
 				}
 			}
 		}
@@ -155,10 +161,10 @@ namespace TelviVex
 				string paraValue = "unid=" + App.pDeviceId;
 				paraValue += "&prd_name=" + Uri.EscapeDataString(prdname.Text ?? "");
 				paraValue += "&remarks=" + Uri.EscapeDataString(remarks.Text ?? "");
-				paraValue += "&quantity=" + qty.Text;
-				paraValue += "&rate=" + rate.Text;
-				paraValue += "&prd_code=" + prdcode.Text;
-				paraValue += "&prd_unit=" + prd_unit.Text;
+				paraValue += "&quantity=" + Uri.EscapeDataString(qty.Text ?? "");
+				paraValue += "&rate=" + Uri.EscapeDataString(rate.Text ?? "");
+				paraValue += "&prd_code=" + Uri.EscapeDataString(prdcode.Text ?? "");
+				paraValue += "&prd_unit=" + Uri.EscapeDataString(prd_unit.Text ?? "");
 				paraValue += "&billno=" + billno.Text;
 
 				var content = await _client.GetStringAsync(App.pUrl + "/UpdateCart.aspx?" + paraValue);

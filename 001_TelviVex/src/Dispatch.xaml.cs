@@ -71,7 +71,10 @@ namespace TelviVex
                     nocart.IsVisible = true;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
+            }
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;
         }

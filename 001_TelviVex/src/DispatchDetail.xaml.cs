@@ -151,9 +151,9 @@ namespace TelviVex
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             // This runs after success and after any caught failure, so the loading popup always

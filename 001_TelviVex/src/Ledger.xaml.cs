@@ -78,11 +78,11 @@ namespace TelviVex
                 }
           
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
-            // Reached on success and after a swallowed failure alike, so the loading overlay is
+            // Reached on success and after a reported failure alike, so the loading overlay is
             // always dismissed.
             popup.IsVisible = false;
             activityIndicator.IsRunning = false;

@@ -61,14 +61,24 @@ namespace TelviVex
         }
         private async void GetCompany()
         {
-            HttpClient httpClient = new HttpClient();
+            Company vCompany;
+            try
+            {
+                HttpClient httpClient = new HttpClient();
 
-            string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCDet.aspx?");
+                string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCDet.aspx?");
 
-            var deserializedCompany = JsonConvert.DeserializeObject<List<Company>>(jsonResponse);
+                var deserializedCompany = JsonConvert.DeserializeObject<List<Company>>(jsonResponse);
 
-            // Only the first company row is used. An empty list throws here.
-            Company vCompany = deserializedCompany.ElementAt<Company>(0);
+                // Only the first company row is used. An empty list throws here, and the error is
+                // shown instead of the details.
+                vCompany = deserializedCompany.ElementAt<Company>(0);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
+                return;
+            }
 
             compname.Text = vCompany.COMPNAME;
             

@@ -68,9 +68,9 @@ namespace TelviVex
                 _category = new ObservableCollection<Tables>(dJson);
                 lstCatg.ItemsSource = dJson;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
 

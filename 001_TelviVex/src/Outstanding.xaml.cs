@@ -70,8 +70,9 @@ namespace TelviVex
                     btotos.IsVisible = false;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
             finally
             {

@@ -184,9 +184,7 @@ namespace TelviVex
         {
             try
             {
-                // This uses its own local client and does not touch the page's shared _client
-                // field.
-                HttpClient _client = new HttpClient();
+                // The page's one client serves every refresh, so none is left undisposed.
                 string par = "unid=" + App.pDeviceId;
                 string uri = App.pUrl + "/getCart.aspx?" + par;
                 string content = await _client.GetStringAsync(uri);
@@ -325,13 +323,15 @@ namespace TelviVex
                         GetCart();
                     }
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    await DisplayAlert(App.pTitle, ex.Message, "Ok");
+                }
                 finally
                 {
                     ((Button)sender).IsEnabled = true;
                     // This runs on every outcome, including the minimum-quantity rejection and
-                    // swallowed exceptions, so the booking panel always closes once a quantity was
+                    // reported exceptions, so the booking panel always closes once a quantity was
                     // entered.
                     booking.IsVisible = false;
                 }

@@ -93,9 +93,9 @@ namespace TelviVex
                 }
                 lstProduct.ItemsSource = productL;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
             // Runs after the catch too, so the overlay hides even when loading fails.
             popup.IsVisible = false;

@@ -96,8 +96,10 @@ namespace TelviVex
                 ChkStatus(regdetail);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                activityIndicator.IsRunning = false;
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
         private void ChkStatus(List<Dictionary<string, object>> result)
@@ -208,41 +210,48 @@ namespace TelviVex
 
             ((Button)sender).IsEnabled = false;
 
-            var result = await _client.GetStringAsync(App.pUrl + "/chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
-            List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
+            try
+            {
+                var result = await _client.GetStringAsync(App.pUrl + "/chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
+                List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
 
-            byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
-            if (ResultId == 1) //Admin Not Approved.
-            {
-                register.IsVisible = false;
-                otpChk.IsVisible = false;
-                message.IsVisible = true;
-                Title = App.pTitle;
-                title1.Text = App.pTitle;
-                lblmsg.Text = Resultset[0]["message"].ToString();
-                chkappr.IsVisible = true;
-            }
-            else if ((ResultId == 2) || (ResultId == 0))  //Either OTP Expired or Incorrect.
-            {
-                if (ResultId == 2)
+                byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
+                if (ResultId == 1) //Admin Not Approved.
                 {
-                   await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
+                    register.IsVisible = false;
+                    otpChk.IsVisible = false;
+                    message.IsVisible = true;
+                    Title = App.pTitle;
+                    title1.Text = App.pTitle;
+                    lblmsg.Text = Resultset[0]["message"].ToString();
+                    chkappr.IsVisible = true;
+                }
+                else if ((ResultId == 2) || (ResultId == 0))  //Either OTP Expired or Incorrect.
+                {
+                    if (ResultId == 2)
+                    {
+                       await DisplayAlert(App.pTitle, "OTP Expired.Please click on Resend for New OTP.", "Ok");
+                    }
+                    else
+                    {
+                        await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
+                    }
+
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    message.IsVisible = false;
+                    otp.Focus();
                 }
                 else
                 {
-                    await DisplayAlert(App.pTitle, "Invalid OTP.", "Ok");
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    message.IsVisible = false;
                 }
-
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                message.IsVisible = false;
-                otp.Focus();
             }
-            else
+            catch (Exception ex)
             {
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                message.IsVisible = false;
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             ((Button)sender).IsEnabled = true;
@@ -255,27 +264,34 @@ namespace TelviVex
         {
 
             ((Button)sender).IsEnabled = false;
-            var result = await _client.GetStringAsync(App.pUrl + "/ResendOtp.aspx?unid=" + App.pDeviceId);
-            List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
-            byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
-            if (ResultId == 1) //OTP Resent.
+            try
             {
-                await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
-                // A new code restarts the countdown with the expiry the server returns.
-                OtpOption(Resultset[0]["otptext"].ToString(), Int16.Parse(Resultset[0]["otpexpiry"].ToString()));
+                var result = await _client.GetStringAsync(App.pUrl + "/ResendOtp.aspx?unid=" + App.pDeviceId);
+                List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
+                byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
+                if (ResultId == 1) //OTP Resent.
+                {
+                    await DisplayAlert(App.pTitle, "OTP Sent.", "Ok");
+                    // A new code restarts the countdown with the expiry the server returns.
+                    OtpOption(Resultset[0]["otptext"].ToString(), Int16.Parse(Resultset[0]["otpexpiry"].ToString()));
+                }
+                else if (ResultId == 2) //OTP Expired.
+                { 
+                    register.IsVisible = false;
+                    otpChk.IsVisible = true;
+                    otp.Focus();
+                    message.IsVisible = false;
+                }
+                else
+                {
+                    register.IsVisible = false;
+                    otpChk.IsVisible = false;
+                    message.IsVisible = true;
+                }
             }
-            else if (ResultId == 2) //OTP Expired.
-            { 
-                register.IsVisible = false;
-                otpChk.IsVisible = true;
-                otp.Focus();
-                message.IsVisible = false;
-            }
-            else
+            catch (Exception ex)
             {
-                register.IsVisible = false;
-                otpChk.IsVisible = false;
-                message.IsVisible = true;
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
             ((Button)sender).IsEnabled = true;
         }

@@ -113,8 +113,12 @@ namespace TelviVex
                     nodet.IsVisible = true;
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                // The results of an earlier search are not left on screen as if they answered this one.
+                lstProduct.IsVisible = false;
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
+            }
             // Runs after the try/catch, so the overlay is cleared whether or not the request
             // succeeded.
             popup.IsVisible = false;

@@ -90,9 +90,9 @@ namespace TelviVex
 
                 lstSCatg.ItemsSource = listcategory;
             }
-            catch
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             // Runs after the catch, so the overlay is hidden whether or not the fetch succeeded.

@@ -93,6 +93,10 @@ public class AccountTests
         Assert.True(h.WaitFor("Telvi Wholesale Traders"), h.Screen);
         Assert.Contains("Tel No.:020-25550101", h.Screen);
         Assert.Contains("Email.: orders@telvi.example", h.Screen);
+        h.Phone.Tap("cart.png");
+        h.ServiceDown();
+        h.Phone.Tap("Toolbar Home");
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
     }
 
     [Fact]

@@ -28,6 +28,10 @@ public sealed class Harness : IDisposable
         Plugin.Connectivity.CrossConnectivity.Current = new Plugin.Connectivity.ConnectivityImplementation();
     }
 
+    /// <summary>Points the app at a port where nothing answers, as when the connection drops; ServiceUp points it back.</summary>
+    public void ServiceDown() => App.pUrl = "http://127.0.0.1:1/";
+    public void ServiceUp() => App.pUrl = Server.Urls.First() + "/";
+
     public string Get(string call) => new HttpClient().GetStringAsync(App.pUrl + call).GetAwaiter().GetResult();
 
     /// <summary>Registers this device with the service and enters its OTP, as the Register page does.</summary>

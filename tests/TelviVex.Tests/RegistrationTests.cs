@@ -30,7 +30,12 @@ public class RegistrationTests
     {
         using var h = new Harness();
         h.Start();
+        h.ServiceDown();
         Fill(h, "Ravi", "9876543210");
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+        h.Phone.Answer(false);
+        h.ServiceUp();
+        h.Phone.Tap("(Register)");
         Assert.True(h.WaitFor("== OTP =="), h.Screen);
         Assert.Contains("An OTP has been sent by SMS to 9876543210.\nEnter it below.", h.Screen.Replace("\r", ""));
         Assert.True(h.WaitFor("(Resend OTP(00:5"), h.Screen);
@@ -64,6 +69,33 @@ public class RegistrationTests
             phone.Tap("(Ok)");
             Assert.True(h.WaitFor("verified and approved"), h.Screen);
             Assert.Contains("(Check for Approval)", h.Screen);
+        }
+        finally
+        {
+            Service.OtpSeconds = seconds;
+        }
+    }
+
+    [Fact]
+    public void Otp_check_and_resend_report_a_failed_request_and_can_be_tapped_again()
+    {
+        var seconds = Service.OtpSeconds;
+        Service.OtpSeconds = 1;
+        try
+        {
+            using var h = new Harness().Registered(enterOtp: false);
+            var phone = h.Start();
+            Assert.True(h.Phone.WaitFor(() => h.Screen.Contains("(Resend OTP)\n")), h.Screen);
+            h.ServiceDown();
+            phone.Type("OTP", "123456");
+            phone.Tap("(Ok)");
+            Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+            phone.Answer(false);
+            Assert.DoesNotContain("(Ok) disabled", h.Screen);
+            phone.Tap("(Resend OTP)");
+            Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+            phone.Answer(false);
+            Assert.DoesNotContain("disabled", h.Screen);
         }
         finally
         {

@@ -22,6 +22,12 @@ public class ShopTests
         Assert.DoesNotContain("Cookware", h.Screen);
         phone.Type("Search", " ");
         Assert.Contains("Cookware", h.Screen);
+        h.ServiceDown();
+        phone.Tap("Cookware");
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+        phone.Answer(false);
+        h.ServiceUp();
+        phone.Back();
         phone.Tap("Cookware");
         Assert.True(h.WaitFor("Frying Pans"), h.Screen);
         phone.Type("Search", "pan");
@@ -107,6 +113,10 @@ public class ShopTests
         phone.Tap("(Book Now)");
         phone.Tap("(Save)");
         Assert.True(h.WaitFor("TOAST Invalid User. Please check your subscription!"), h.Screen);
+        h.ServiceDown();
+        phone.Tap("(Book Now)");
+        phone.Tap("(Save)");
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
     }
 
     [Fact]
@@ -122,6 +132,14 @@ public class ShopTests
         phone.Tap("(Search)");
         Assert.True(h.WaitFor("No Items present for this criteria"), h.Screen);
         phone.Type("Enter Text to be searched", "st3");
+        phone.Tap("(Search)");
+        Assert.True(h.WaitFor("Steel Container Set of 3"), h.Screen);
+        h.ServiceDown();
+        phone.Tap("(Search)");
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+        Assert.DoesNotContain("Steel Container", h.Screen);
+        phone.Answer(false);
+        h.ServiceUp();
         phone.Tap("(Search)");
         Assert.True(h.WaitFor("Steel Container Set of 3"), h.Screen);
         phone.Tap("Steel Container");
@@ -168,6 +186,18 @@ public class ShopTests
         phone.Answer(true);
         Assert.True(h.WaitFor("TOAST This Product has been removed from cart."), h.Screen);
         Assert.DoesNotContain("Row 2", h.Screen);
+        h.Service.registrations[h.DeviceId].Approved = false;
+        phone.Tap("(Checkout / Confirm Order)");
+        phone.Answer(true);
+        Assert.True(h.WaitFor("TOAST Some Issue. Please try again."), h.Screen);
+        Assert.DoesNotContain(Android.App.AndroidHost.Toasts, t => t.Contains("confirmed"));
+        h.Service.registrations[h.DeviceId].Approved = true;
+        h.ServiceDown();
+        phone.Tap("(Checkout / Confirm Order)");
+        phone.Answer(true);
+        Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
+        phone.Answer(false);
+        h.ServiceUp();
         phone.Tap("(Checkout / Confirm Order)");
         phone.Answer(true);
         Assert.True(h.WaitFor("No Items present in CART"), h.Screen);
