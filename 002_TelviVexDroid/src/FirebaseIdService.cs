@@ -97,9 +97,10 @@ namespace TelviVex.Droid
                     intent.PutExtra(key, data[key]);
                 }
 
-                // Request code 0 and OneShot mean the PendingIntent can be used once, for a single
-                // tap.
-                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                // A request code of its own keeps each notification's intent and extras apart, and
+                // OneShot means it can be used once, for a single tap. Android 12 and later require
+                // the Immutable flag.
+                var pendingIntent = PendingIntent.GetActivity(this, Environment.TickCount, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
                 messageTitle = intent.GetStringExtra("title");
                 messageBody  = intent.GetStringExtra("message");
@@ -118,7 +119,7 @@ namespace TelviVex.Droid
             {
                 Intent intent = new Intent(this, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.IncludeStoppedPackages);
-                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                var pendingIntent = PendingIntent.GetActivity(this, Environment.TickCount, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
                 messageTitle = notification.Title;
                 messageBody = notification.Body;
@@ -200,9 +201,9 @@ namespace TelviVex.Droid
 
                 if (notificationManager != null && builder != null)
                 {
-                    // Millisecond is 0–999, so ids repeat. A notification posted with an id that
-                    // is already showing replaces that one.
-                    int notificationId = DateTime.Now.Millisecond;
+                    // The millisecond tick count gives each notification its own id, so a later one
+                    // does not replace one that is still showing.
+                    int notificationId = Environment.TickCount;
                     notificationManager.Notify(notificationId, builder.Build());
                 }
             }

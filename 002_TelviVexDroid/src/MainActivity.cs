@@ -147,13 +147,13 @@ namespace TelviVex.Droid
         public void LongAlert(string message)
         {
             // Assumes the default toast view is a LinearLayout whose first child is the TextView.
-            // Any other layout makes a cast fail. The font must exist in Assets under this exact
-            // name.
+            // Any other layout makes a cast fail. From Android 11 a text toast has no view, and it
+            // shows in the system font. The font must exist in Assets under this exact name.
             var toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, Android.Widget.ToastLength.Long);
             var toastLayout = (Android.Widget.LinearLayout)toast.View;
-            var toastTextView = (Android.Widget.TextView)toastLayout.GetChildAt(0);
+            var toastTextView = (Android.Widget.TextView)toastLayout?.GetChildAt(0);
             Android.Graphics.Typeface typeface = Android.Graphics.Typeface.CreateFromAsset(Android.App.Application.Context.Assets, "Poppins-Regular.ttf");
-            toastTextView.SetTypeface(typeface, Android.Graphics.TypefaceStyle.Normal);
+            toastTextView?.SetTypeface(typeface, Android.Graphics.TypefaceStyle.Normal);
             toast.Show();
         }
 
@@ -161,9 +161,9 @@ namespace TelviVex.Droid
         {
             var toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, Android.Widget.ToastLength.Short);
             var toastLayout = (Android.Widget.LinearLayout)toast.View;
-            var toastTextView = (Android.Widget.TextView)toastLayout.GetChildAt(0);
+            var toastTextView = (Android.Widget.TextView)toastLayout?.GetChildAt(0);
             Android.Graphics.Typeface typeface = Android.Graphics.Typeface.CreateFromAsset(Android.App.Application.Context.Assets, "Poppins-Regular.ttf");
-            toastTextView.SetTypeface(typeface, Android.Graphics.TypefaceStyle.Normal);
+            toastTextView?.SetTypeface(typeface, Android.Graphics.TypefaceStyle.Normal);
             toast.Show();
         }
 

@@ -17,7 +17,9 @@ namespace TelviVex.Droid
             {
                 Android.OS.PowerManager pm = Android.OS.PowerManager.FromContext(context);
                 // A partial wake lock keeps the CPU running while the work is handed to
-                // NotificationService. StartService returns without waiting for the service.
+                // NotificationService. EnqueueWork returns without waiting for the work, which holds
+                // its own wake lock and may start in the background from Android 8 on, where
+                // StartService may not.
                 var wakeLock = pm.NewWakeLock(Android.OS.WakeLockFlags.Partial, "GCM Broadcast Reciever Tag");
                 wakeLock.Acquire();
 
@@ -33,7 +35,7 @@ namespace TelviVex.Droid
                 serviceIntent.PutExtra("title", title);
                 serviceIntent.PutExtra("id", id);
                 serviceIntent.PutExtra("data", intent.GetBundleExtra("data"));
-                Application.Context.StartService(serviceIntent);
+                AndroidX.Core.App.JobIntentService.EnqueueWork(Application.Context, Java.Lang.Class.FromType(typeof(NotificationService)), 1, serviceIntent);
 
                 wakeLock.Release();
             }

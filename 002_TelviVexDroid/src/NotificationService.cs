@@ -13,13 +13,14 @@ namespace TelviVex.Droid
     /// Shows a notification built from the "title" and "message" extras that NotificationBroadcast
     /// sends.
     /// </summary>
-    [Service]
-    public  class NotificationService : IntentService
+    [Service(Permission = "android.permission.BIND_JOB_SERVICE")]
+    public  class NotificationService : AndroidX.Core.App.JobIntentService
     {
         /// <summary>
-        /// IntentService runs this on a worker thread and stops itself when it returns.
+        /// JobIntentService runs this on a worker thread, under a wake lock, even while the app is in
+        /// the background.
         /// </summary>
-        protected override void OnHandleIntent(Intent intent)
+        protected override void OnHandleWork(Intent intent)
         {
             Intent mainActivity = new Intent(this, typeof(MainActivity));
             NotificationManager notificationManager = NotificationManager.FromContext(this);
@@ -39,7 +40,7 @@ namespace TelviVex.Droid
                 // MainActivity. The title and message are not passed to the activity.
                 stackBuilder.AddParentStack(abr);
                 stackBuilder.AddNextIntent(mainActivity);
-                PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(0, PendingIntentFlags.OneShot);
+                PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(Environment.TickCount, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
                 // Channel ids are case-sensitive, so "Telvivex" is a different channel from the
                 // "TelviVex" channel used elsewhere.
@@ -101,9 +102,9 @@ namespace TelviVex.Droid
 
                 if (notificationManager != null && builder != null)
                 {
-                    // Ids run from 0 to 999, so a later notification with the same id replaces the
-                    // earlier one.
-                    int notificationId = DateTime.Now.Millisecond;
+                    // The millisecond tick count gives each notification its own id, so a later one
+                    // does not replace an earlier one.
+                    int notificationId = Environment.TickCount;
                     notificationManager.Notify(notificationId, builder.Build());
                 }
             }

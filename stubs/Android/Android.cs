@@ -49,18 +49,6 @@ namespace Android.Content
         public Res.AssetManager Assets { get; } = new Res.AssetManager();
 
         public object GetSystemService(string name) => name == NotificationService ? Android.App.NotificationManager.Instance : null;
-
-        /// <summary>Creates the service the intent names and runs its work at once.</summary>
-        public ComponentName StartService(Intent service)
-        {
-            var instance = (Android.App.Service)Activator.CreateInstance(service.Component);
-            (instance as Android.App.IntentService)?.HandleIntent(service);
-            return new ComponentName();
-        }
-    }
-
-    public class ComponentName : Java.Lang.Object
-    {
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -144,7 +132,7 @@ namespace Android.OS
         public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
     }
 
-    public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
+    public enum BuildVersionCodes { O = 26, R = 30, S = 31, Tiramisu = 33 }
 
     public static class Build
     {
@@ -257,15 +245,18 @@ namespace Android.Widget
 
     public class Toast : Java.Lang.Object
     {
+        string text;
+
+        /// <summary>From Android 11 (R) a text toast has no view for the app to style.</summary>
         public Android.Views.View View { get; private set; }
 
         public static Toast MakeText(Context context, string text, ToastLength duration)
         {
             var layout = new LinearLayout();
             layout.Children.Add(new TextView { Text = text });
-            return new Toast { View = layout };
+            return new Toast { text = text, View = Build.VERSION.SdkInt >= BuildVersionCodes.R ? null : layout };
         }
 
-        public void Show() => Android.App.AndroidHost.Print("toast", ((TextView)((LinearLayout)View).GetChildAt(0)).Text);
+        public void Show() => Android.App.AndroidHost.Print("toast", text);
     }
 }

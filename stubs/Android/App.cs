@@ -24,6 +24,7 @@ namespace Android.App
     {
         public string Name { get; set; }
         public bool IsolatedProcess { get; set; }
+        public string Permission { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -67,24 +68,21 @@ namespace Android.App
     {
     }
 
-    public abstract class IntentService : Service
-    {
-        protected abstract void OnHandleIntent(Intent intent);
-
-        internal void HandleIntent(Intent intent) => OnHandleIntent(intent);
-    }
-
     public enum NotificationImportance { Default = 3 }
     public enum NotificationVisibility { Public = 1 }
 
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000 }
+    public enum PendingIntentFlags { OneShot = 0x40000000, Immutable = 0x4000000, Mutable = 0x2000000 }
 
     public class PendingIntent : Java.Lang.Object
     {
         public Intent Intent { get; private set; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
+        /// <summary>As Android 12 (S) and later do for an app that targets them, a PendingIntent must say whether it is mutable.</summary>
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
+            Build.VERSION.SdkInt >= BuildVersionCodes.S && (flags & (PendingIntentFlags.Immutable | PendingIntentFlags.Mutable)) == 0
+                ? throw new ArgumentException("Targeting S+ requires FLAG_IMMUTABLE or FLAG_MUTABLE when creating a PendingIntent.")
+                : new PendingIntent { Intent = intent };
     }
 
     public class TaskStackBuilder : Java.Lang.Object
@@ -197,6 +195,15 @@ namespace Android.App
 
 namespace AndroidX.Core.App
 {
+    public abstract class JobIntentService : Android.App.Service
+    {
+        protected abstract void OnHandleWork(Intent intent);
+
+        /// <summary>Creates the service the class names and runs the work at once.</summary>
+        public static void EnqueueWork(Context context, Java.Lang.Class cls, int jobId, Intent work) =>
+            ((JobIntentService)Activator.CreateInstance(cls.Type)).OnHandleWork(work);
+    }
+
     public class NotificationManagerCompat : Java.Lang.Object
     {
         public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat();

@@ -15,6 +15,8 @@ namespace Java.Lang
 
         public Class(Type type) => this.type = type;
 
+        internal Type Type => type;
+
         public static Class FromType(Type type) => new Class(type);
 
         /// <summary>A Java method name (getToken) finds the .NET method of that name (GetToken).</summary>

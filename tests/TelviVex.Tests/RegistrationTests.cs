@@ -91,11 +91,11 @@ public class RegistrationTests
             phone.Tap("(Ok)");
             Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
             phone.Answer(false);
-            Assert.DoesNotContain("(Ok) disabled", h.Screen);
+            Assert.True(phone.WaitFor(() => !h.Screen.Contains("(Ok) disabled")), h.Screen);
             phone.Tap("(Resend OTP)");
             Assert.True(h.WaitFor("ALERT TelviVex: Connection refused"), h.Screen);
             phone.Answer(false);
-            Assert.DoesNotContain("disabled", h.Screen);
+            Assert.True(phone.WaitFor(() => !h.Screen.Contains("disabled")), h.Screen);
         }
         finally
         {
@@ -111,6 +111,7 @@ public class RegistrationTests
         Assert.True(h.WaitFor("== OTP =="), h.Screen);
         phone.Type("OTP", h.Service.registrations[h.DeviceId].Otp);
         phone.Tap("(Ok)");
+        Assert.True(h.WaitFor("(Check for Approval)"), h.Screen);
         phone.Tap("(Check for Approval)");
         Assert.True(h.WaitFor("Tabs:"), h.Screen);
         Assert.Equal("Ravi", phone.Shown.Title);
