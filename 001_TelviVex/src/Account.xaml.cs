@@ -58,7 +58,10 @@ namespace TelviVex
                     mList.Add(new Tables() { CCODE = 4, NAME = "Ledger" });
                 lstMenu.ItemsSource = mList;
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
+            }
         }
         private async void Cart_Clicked(object sender, EventArgs e)
         {

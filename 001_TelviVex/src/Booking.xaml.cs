@@ -64,9 +64,9 @@ namespace TelviVex
 					lstBook.IsVisible = false; this.nocart.IsVisible = true;
 				}
 			}
-			catch(Exception e)
+			catch(Exception ex)
 			{
-				
+				await DisplayAlert(App.pTitle, ex.Message, "Ok");
 			}
 			// Runs after both success and a caught failure, so the overlay shown by the
 			// constructor always clears, even if neither the list nor the notice was updated.
@@ -85,8 +85,9 @@ namespace TelviVex
 		async void LstBook_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
 			var sp = e.Item as BookDet;
-			// BILLDATE is passed as yyyy/MM/dd alongside the display string BDATE.
-			await Navigation.PushAsync(new BookDetail(sp.BILLDATE.ToString("yyyy/MM/dd"), sp.BDATE));
+			// BILLDATE is passed as yyyy/MM/dd, with slashes whatever the device's culture, alongside
+			// the display string BDATE.
+			await Navigation.PushAsync(new BookDetail(sp.BILLDATE.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), sp.BDATE));
 
 		}
 	}

@@ -53,6 +53,7 @@ namespace TelviVex
 					checkout.IsVisible = false;
 				}
 			}catch(Exception ex){
+				await DisplayAlert(App.pTitle, ex.Message, "Ok");
 			}
 			popup.IsVisible = false;
 			activityIndicator.IsRunning = false;
@@ -104,6 +105,7 @@ namespace TelviVex
 					}
 				
 				}catch(Exception ex){
+					await DisplayAlert(App.pTitle, ex.Message, "Ok");
 				}
 			}
 		} 
@@ -184,6 +186,7 @@ namespace TelviVex
 				}
 				
 			}catch(Exception ex){
+				await DisplayAlert(App.pTitle, ex.Message, "Ok");
 			}
 			((Button)sender).IsEnabled = true;
 			booking.IsVisible = false;

@@ -99,9 +99,9 @@ namespace TelviVex
                 lstCatg.ItemsSource = post;
 
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
 
             // Sits outside the try so the overlay is hidden even when the request or parse fails.

@@ -74,6 +74,7 @@ namespace TelviVex
             }
             catch (Exception ex)
             {
+                await DisplayAlert(App.pTitle, ex.Message, "Ok");
             }
         }
 

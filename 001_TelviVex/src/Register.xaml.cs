@@ -212,7 +212,7 @@ namespace TelviVex
 
             try
             {
-                var result = await _client.GetStringAsync(App.pUrl + "/chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + otp.Text);
+                var result = await _client.GetStringAsync(App.pUrl + "/chkOtp.aspx?unid=" + App.pDeviceId + "&otp=" + Uri.EscapeDataString(otp.Text ?? ""));
                 List<Dictionary<string, object>> Resultset = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
 
                 byte ResultId = byte.Parse(Resultset[0]["result"].ToString());
