@@ -63,10 +63,9 @@ namespace Android.Content
 
         public Intent(string action) => Action = action;
 
-        public Intent(Context context, Type type) => Component = type;
+        public Intent(Context context, Type type) { }
 
         public string Action { get; }
-        public Type Component { get; }
         public ActivityFlags Flags { get; private set; }
         public Bundle Extras { get; private set; }
 

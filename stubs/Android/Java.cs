@@ -11,17 +11,15 @@ namespace Java.Lang
 
     public class Class : Object
     {
-        readonly Type type;
+        public Class(Type type) => Type = type;
 
-        public Class(Type type) => this.type = type;
-
-        internal Type Type => type;
+        internal Type Type { get; }
 
         public static Class FromType(Type type) => new Class(type);
 
         /// <summary>A Java method name (getToken) finds the .NET method of that name (GetToken).</summary>
         public Reflect.Method GetMethod(string name) =>
-            new Reflect.Method(type.GetMethods().First(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == 0));
+            new Reflect.Method(Type.GetMethods().First(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == 0));
     }
 }
 
