@@ -1,4 +1,4 @@
-// Stand-in for the Android SDK classes that 002_TelviVexDroid calls (called members only). Toasts,
+// Stand-in for the Android SDK classes that TelviVex.Droid calls (called members only). Toasts,
 // notifications and log lines are printed and kept in AndroidHost; services run at once.
 using System;
 using System.Collections.Generic;

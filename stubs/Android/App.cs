@@ -1,4 +1,4 @@
-// Stand-in for Android.App and the support libraries that 002_TelviVexDroid calls: activities,
+// Stand-in for Android.App and the support libraries that TelviVex.Droid calls: activities,
 // services, notifications (kept and printed by AndroidHost), Firebase and the bottom navigation view.
 using System;
 using System.Collections.Generic;

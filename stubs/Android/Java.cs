@@ -1,4 +1,4 @@
-// Stand-in for the Java bridge (Java.Lang) that 002_TelviVexDroid calls.
+// Stand-in for the Java bridge (Java.Lang) that TelviVex.Droid calls.
 using System;
 using System.Linq;
 
