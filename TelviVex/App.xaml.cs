@@ -62,28 +62,28 @@ namespace TelviVex
             {
                 // A fresh culture on every call keeps the changed currency symbol and sign local
                 // to this call.
-                System.Globalization.CultureInfo athMta = new System.Globalization.CultureInfo("en-IN");
-                athMta.NumberFormat.CurrencySymbol = "₹";
+                System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-IN");
+                culture.NumberFormat.CurrencySymbol = "₹";
                 if (parameter.ToString() == "Amt")
-                    val = string.Format(athMta, "{0:c}", text);
+                    val = string.Format(culture, "{0:c}", text);
                 else if (parameter.ToString() == "DbCr")
                 {
-                    double intAmt = double.Parse(text.ToString());
+                    double amount = double.Parse(text.ToString());
 
                     // Drops the minus sign so a negative balance prints as a plain amount and the
                     // Db suffix carries the sign instead.
-                    athMta.NumberFormat.NegativeSign = "";
+                    culture.NumberFormat.NegativeSign = "";
 
-                    val = string.Format(athMta, "{0:c}", text);
+                    val = string.Format(culture, "{0:c}", text);
 
                     // Zero counts as a debit.
-                    if (intAmt > 0)
+                    if (amount > 0)
                         val += " Cr";
                     else
                         val += " Db";
                 }
                 else
-                    val = string.Format(athMta, "{0:f2}", text);
+                    val = string.Format(culture, "{0:f2}", text);
 
             }
             else if (type == "D")

@@ -41,9 +41,9 @@ namespace TelviVex
                 Margin = new Thickness(-20, 0, 0, 0)
             };
             Grid.SetColumn(backImage, 0);
-            var tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += Back_Tapped;
-            backImage.GestureRecognizers.Add(tapGestureRecognizer);
+            var backTap = new TapGestureRecognizer();
+            backTap.Tapped += Back_Tapped;
+            backImage.GestureRecognizers.Add(backTap);
             titleGrid.Children.Add(backImage);
 
             title1 = new Label
@@ -62,9 +62,9 @@ namespace TelviVex
 
             var cartLayout = new AbsoluteLayout { WidthRequest = 30 };
             Grid.SetColumn(cartLayout, 2);
-            var tapGestureRecognizer0 = new TapGestureRecognizer();
-            tapGestureRecognizer0.Tapped += Cart_Clicked;
-            cartLayout.GestureRecognizers.Add(tapGestureRecognizer0);
+            var cartTap = new TapGestureRecognizer();
+            cartTap.Tapped += Cart_Clicked;
+            cartLayout.GestureRecognizers.Add(cartTap);
 
             var cartImage = new Image
             {

@@ -53,7 +53,7 @@ namespace TelviVex
 
 			var statusLabel = new Label
 			{
-				Font = (Font)new FontTypeConverter().ConvertFromInvariantString("14"),
+				FontSize = 14,
 				HorizontalOptions = LayoutOptions.Start,
 				FontFamily = FindResource<string>("BoldFont")
 			};
@@ -67,7 +67,7 @@ namespace TelviVex
 
 			var commentLabel = new Label
 			{
-				Font = (Font)new FontTypeConverter().ConvertFromInvariantString("14"),
+				FontSize = 14,
 				FormattedText = new FormattedString
 				{
 					Spans =
@@ -117,7 +117,7 @@ namespace TelviVex
 								},
 								Content = new Label
 								{
-									FontSize = Convert.ToDouble("14"),
+									FontSize = 14,
 									TextColor = Color.White,
 									BackgroundColor = FindResource<Color>("titleColor"),
 									Margin = new Thickness(5, 10, 5, 2),
@@ -153,9 +153,7 @@ namespace TelviVex
 								{
 									new Label
 									{
-										// A font size of 14 is set here through the converter, the
-										// same value the other labels use.
-										Font = (Font)new FontTypeConverter().ConvertFromInvariantString("14"),
+										FontSize = 14,
 										LineBreakMode = LineBreakMode.WordWrap,
 										FormattedText = new FormattedString
 										{
@@ -167,7 +165,7 @@ namespace TelviVex
 									},
 									new Label
 									{
-										Font = (Font)new FontTypeConverter().ConvertFromInvariantString("14"),
+										FontSize = 14,
 										FormattedText = new FormattedString
 										{
 											Spans =
@@ -186,9 +184,9 @@ namespace TelviVex
 										{
 											new Label
 											{
-												Font = (Font)new FontTypeConverter().ConvertFromInvariantString("14"),
+												FontSize = 14,
 												Text = "Status: ",
-												VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+												VerticalTextAlignment = TextAlignment.Center,
 												FontFamily = FindResource<string>("NormalFont"),
 											},
 											new StackLayout

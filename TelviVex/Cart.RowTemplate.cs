@@ -7,7 +7,7 @@ namespace TelviVex
 {
     public partial class Cart : ContentPage
     {
-        private sealed partial class z
+        private sealed partial class RowTemplate
         {
             internal Cart root;
             internal object[] parentValues;
@@ -23,12 +23,12 @@ namespace TelviVex
 
                 // Android and iOS get the same values here, so the OnPlatform wrappers do not
                 // change the result between those platforms.
-                var onPlatform = new OnPlatform<Color>
+                var outlineColor = new OnPlatform<Color>
                 {
                     Android = FindResource<Color>("titleColor3"),
                     iOS = FindResource<Color>("titleColor3"),
                 };
-                var onPlatform2 = new OnPlatform<Thickness>
+                var margin = new OnPlatform<Thickness>
                 {
                     Android = new Thickness(5),
                     iOS = new Thickness(5),
@@ -41,12 +41,11 @@ namespace TelviVex
                     BackgroundColor = Color.Transparent,
                     CornerRadius = 20f,
                 };
-                // The explicit cast takes the value for the running platform out of the OnPlatform
-                // object.
-                frame.OutlineColor = (Color)onPlatform;
-                frame.Margin = (Thickness)onPlatform2;
+                // Assigning an OnPlatform object takes out its value for the running platform.
+                frame.OutlineColor = outlineColor;
+                frame.Margin = margin;
 
-                var stackLayout = new StackLayout
+                var rowLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                     Padding = new Thickness(5),
@@ -54,7 +53,7 @@ namespace TelviVex
                     Spacing = 1,
                 };
 
-                var cachedImage = new CachedImage
+                var productImage = new CachedImage
                 {
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Start,
@@ -69,10 +68,10 @@ namespace TelviVex
                     CacheType = CacheType.Memory,
                     CacheDuration = TimeSpan.FromDays(300),
                 };
-                cachedImage.SetBinding(CachedImage.SourceProperty, "TIMG");
-                stackLayout.Children.Add(cachedImage);
+                productImage.SetBinding(CachedImage.SourceProperty, "TIMG");
+                rowLayout.Children.Add(productImage);
 
-                var stackLayout2 = new StackLayout
+                var detailsLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Vertical,
                     Margin = new Thickness(10, 0, 0, 0),
@@ -81,7 +80,7 @@ namespace TelviVex
                     Spacing = 0,
                 };
 
-                var label = new Label
+                var nameLabel = new Label
                 {
                     FontSize = 18,
                     FontAttributes = FontAttributes.Bold,
@@ -91,10 +90,10 @@ namespace TelviVex
                     TextColor = Color.Black,
                     FontFamily = FindResource<string>("NormalFont"),
                 };
-                label.SetBinding(Label.TextProperty, "PRD_NAME");
-                stackLayout2.Children.Add(label);
+                nameLabel.SetBinding(Label.TextProperty, "PRD_NAME");
+                detailsLayout.Children.Add(nameLabel);
 
-                var label2 = new Label
+                var codeLabel = new Label
                 {
                     FontSize = 14,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -104,10 +103,10 @@ namespace TelviVex
                     VerticalTextAlignment = TextAlignment.Center,
                     Margin = new Thickness(5, 0, 0, 0),
                 };
-                label2.SetBinding(Label.TextProperty, "PRD_CODE", stringFormat: "Code: {0}");
-                stackLayout2.Children.Add(label2);
+                codeLabel.SetBinding(Label.TextProperty, "PRD_CODE", stringFormat: "Code: {0}");
+                detailsLayout.Children.Add(codeLabel);
 
-                var label3 = new Label
+                var dateLabel = new Label
                 {
                     FontSize = 14,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -117,15 +116,15 @@ namespace TelviVex
                     VerticalTextAlignment = TextAlignment.Center,
                     Margin = new Thickness(5, 0, 0, 0),
                 };
-                label3.SetBinding(Label.TextProperty, "BILLDATE", stringFormat: "Date: {0}");
-                stackLayout2.Children.Add(label3);
+                dateLabel.SetBinding(Label.TextProperty, "BILLDATE", stringFormat: "Date: {0}");
+                detailsLayout.Children.Add(dateLabel);
 
-                var stackLayout3 = new StackLayout
+                var amountLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                 };
 
-                var label4 = new Label
+                var amtLabel = new Label
                 {
                     FontSize = 14,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -136,10 +135,10 @@ namespace TelviVex
                     Margin = new Thickness(5, 0, 0, 0),
                 };
                 // AMT is shown as it is, with no format, next to the converted AMOUNT.
-                label4.SetBinding(Label.TextProperty, "AMT");
-                stackLayout3.Children.Add(label4);
+                amtLabel.SetBinding(Label.TextProperty, "AMT");
+                amountLayout.Children.Add(amtLabel);
 
-                var label5 = new Label
+                var amountLabel = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     FontFamily = FindResource<string>("NormalFont"),
@@ -147,17 +146,17 @@ namespace TelviVex
                 };
                 // AMOUNT goes through the "Amount" converter with parameter "Amt"; if that
                 // resource is missing the converter is null and the raw value is shown.
-                label5.SetBinding(Label.TextProperty, new Binding("AMOUNT", converter: FindResource<IValueConverter>("Amount"), converterParameter: "Amt"));
-                stackLayout3.Children.Add(label5);
-                stackLayout2.Children.Add(stackLayout3);
+                amountLabel.SetBinding(Label.TextProperty, new Binding("AMOUNT", converter: FindResource<IValueConverter>("Amount"), converterParameter: "Amt"));
+                amountLayout.Children.Add(amountLabel);
+                detailsLayout.Children.Add(amountLayout);
 
-                stackLayout2.Children.Add(HiddenLabel("QUANTITY"));
-                stackLayout2.Children.Add(HiddenLabel("REMARKS"));
-                stackLayout2.Children.Add(HiddenLabel("RATE"));
-                stackLayout2.Children.Add(HiddenLabel("PRD_UNIT"));
-                stackLayout2.Children.Add(HiddenLabel("BILLNO"));
+                detailsLayout.Children.Add(HiddenLabel("QUANTITY"));
+                detailsLayout.Children.Add(HiddenLabel("REMARKS"));
+                detailsLayout.Children.Add(HiddenLabel("RATE"));
+                detailsLayout.Children.Add(HiddenLabel("PRD_UNIT"));
+                detailsLayout.Children.Add(HiddenLabel("BILLNO"));
 
-                var grid = new Grid
+                var buttonGrid = new Grid
                 {
                     ColumnSpacing = 10,
                     Padding = new Thickness(5),
@@ -166,10 +165,10 @@ namespace TelviVex
                 };
                 // Both columns are 0.4 star; star widths are shared by proportion, so the two
                 // buttons split the width evenly, the same as 1 star each.
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.4, GridUnitType.Star) });
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.4, GridUnitType.Star) });
+                buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.4, GridUnitType.Star) });
+                buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.4, GridUnitType.Star) });
 
-                var button = new Button
+                var editButton = new Button
                 {
                     Text = "Edit",
                     TextColor = FindResource<Color>("titleColor"),
@@ -179,16 +178,16 @@ namespace TelviVex
                     BorderColor = FindResource<Color>("titleColor"),
                     BorderWidth = 1,
                 };
-                Grid.SetColumn(button, 0);
+                Grid.SetColumn(editButton, 0);
                 // The handler is on root, the page, so every row's Edit and Remove buttons share
                 // the same two methods and only the CommandParameter tells the rows apart.
-                button.Clicked += root.OnMore;
+                editButton.Clicked += root.OnMore;
                 // Binding "." passes the whole cart item as CommandParameter, so the OnMore and
                 // OnRemove handlers can read it from the button rather than from the row.
-                button.SetBinding(Button.CommandParameterProperty, ".");
-                grid.Children.Add(button);
+                editButton.SetBinding(Button.CommandParameterProperty, ".");
+                buttonGrid.Children.Add(editButton);
 
-                var button2 = new Button
+                var removeButton = new Button
                 {
                     Text = "Remove",
                     BackgroundColor = Color.Transparent,
@@ -198,14 +197,14 @@ namespace TelviVex
                     CornerRadius = 20,
                     BorderWidth = 1,
                 };
-                Grid.SetColumn(button2, 1);
-                button2.Clicked += root.OnRemove;
-                button2.SetBinding(Button.CommandParameterProperty, ".");
-                grid.Children.Add(button2);
+                Grid.SetColumn(removeButton, 1);
+                removeButton.Clicked += root.OnRemove;
+                removeButton.SetBinding(Button.CommandParameterProperty, ".");
+                buttonGrid.Children.Add(removeButton);
 
-                stackLayout2.Children.Add(grid);
-                stackLayout.Children.Add(stackLayout2);
-                frame.Content = stackLayout;
+                detailsLayout.Children.Add(buttonGrid);
+                rowLayout.Children.Add(detailsLayout);
+                frame.Content = rowLayout;
                 viewCell.View = frame;
                 return viewCell;
             }

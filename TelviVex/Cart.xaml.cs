@@ -19,8 +19,8 @@ namespace TelviVex
 		public Cart ()
 		{
 			InitializeComponent ();
-			// Rows come from z's template, as DispatchDetail builds its loader.
-			var rowLoader = new z { root = this };
+			// Rows come from RowTemplate, as DispatchDetail builds its loader.
+			var rowLoader = new RowTemplate { root = this };
 			cartView.ItemTemplate = new DataTemplate(rowLoader.LoadDataTemplate);
 			rowLoader.parentValues = new object[] { cartView.ItemTemplate, cartView, this };
 			popup.IsVisible = true;
@@ -45,10 +45,10 @@ namespace TelviVex
 					cartView.ItemsSource = _cart;
 				}
 				int qty = _cart.Sum(c => c.QUANTITY);
-				float amonut = _cart.Sum(c => c.AMOUNT);
+				float amount = _cart.Sum(c => c.AMOUNT);
 				totcnt.Text = _cart.Count.ToString("0");
 				totqty.Text = qty.ToString("#");
-				totamt.Text = "₹ " + amonut.ToString("0.00;;#");
+				totamt.Text = "₹ " + amount.ToString("0.00;;#");
 				if(_cart.Count == 0){
 					checkout.IsVisible = false;
 				}
@@ -59,7 +59,7 @@ namespace TelviVex
 			activityIndicator.IsRunning = false;
 		}
 
-		async void Button_Clicked(object sender, EventArgs e){
+		async void Checkout_Clicked(object sender, EventArgs e){
 			if (await DisplayAlert (App.pTitle, "Do you want to Confirm/Checkout Order?", "Yes", "No")) {
 				try{
 					string paraValue = "unid=" + App.pDeviceId;
@@ -197,16 +197,16 @@ namespace TelviVex
 		}
 
 		void Qty_TextChanged(object sender, TextChangedEventArgs e){
-			float flag = 0;
-			float rte = 0;
+			float quantity = 0;
+			float unitRate = 0;
 			if (!string.IsNullOrWhiteSpace (e.NewTextValue)) {
-				float.TryParse (e.NewTextValue, out flag);
+				float.TryParse (e.NewTextValue, out quantity);
 			}
 			if (!string.IsNullOrWhiteSpace (rate.Text)) {
-				float.TryParse (rate.Text, out rte);
+				float.TryParse (rate.Text, out unitRate);
 			}
-			var amnt = flag * rte;
-			amt.Text = "= ₹ " + amnt.ToString("0.00");
+			var amount = quantity * unitRate;
+			amt.Text = "= ₹ " + amount.ToString("0.00");
 
 		}
 

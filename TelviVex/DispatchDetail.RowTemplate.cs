@@ -90,16 +90,16 @@ namespace TelviVex
                     VerticalOptions = LayoutOptions.Start,
                     DownsampleToViewSize = true,
 
-                    LoadingPlaceholder = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("loading.png"),
+                    LoadingPlaceholder = "loading.png",
 
-                    ErrorPlaceholder = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("noimg.png"),
+                    ErrorPlaceholder = "noimg.png",
                     BitmapOptimizations = false,
                     CacheDuration = TimeSpan.FromDays(100)
                 };
                 // TIMG is the image source. If it fails to load, noimg.png is shown, and
                 // loading.png is shown while it loads.
                 prodImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "TIMG");
-                StackLayout imgLaoutStack = new StackLayout
+                StackLayout imgLayoutStack = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                     Padding = 3,
@@ -140,7 +140,7 @@ namespace TelviVex
                 // The "stringNull" converter turns QTY into the label's visibility, so the QTY row
                 // shows only when a quantity is present.
                 qtyLabel.SetBinding(Label.IsVisibleProperty, new Binding("QTY", converter: (IValueConverter)Application.Current.Resources["stringNull"]));
-                StackLayout lblLaoutStack = new StackLayout
+                StackLayout lblLayoutStack = new StackLayout
                 {
                     Orientation = StackOrientation.Vertical,
                     Margin = new Thickness(5, 0, 0, 0),
@@ -187,13 +187,13 @@ namespace TelviVex
                 };
 
                 // The text column is added after the image, so the image stays on the left.
-                imgLaoutStack.Children.Add(lblLaoutStack);
+                imgLayoutStack.Children.Add(lblLayoutStack);
 
                 // The badge is added before the image row. Its negative margin depends on it being
                 // the first child of the card.
                 outerStack.Children.Add(stackLabelSLNO);
 
-                outerStack.Children.Add(imgLaoutStack);
+                outerStack.Children.Add(imgLayoutStack);
                 fr.Content = outerStack;
                 // The whole card becomes the ViewCell's view, which the list uses as one row.
                 var cell = new ViewCell();

@@ -52,11 +52,11 @@ namespace TelviVex
             try
             {
                 var cClient = new HttpClient();
-                var cContenResulttString = cClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + "unid=" + App.pDeviceId);
-                var cDeviceData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await cContenResulttString);
+                var cResponse = cClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + "unid=" + App.pDeviceId);
+                var cRows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(await cResponse);
                 // Only the first row's CNT is read. An empty list, a missing key or a value
                 // outside the Int16 range throws, and the catch leaves the cart label unchanged.
-                iCnt = Int16.Parse(cDeviceData[0]["CNT"].ToString());
+                iCnt = Int16.Parse(cRows[0]["CNT"].ToString());
                 this.cart.Text = iCnt.ToString();
 
             }
@@ -73,20 +73,20 @@ namespace TelviVex
             try
             {
                 var cClient = new HttpClient();
-                var cContenResulttString = cClient.GetStringAsync(App.pUrl + "/getDisptachDet.aspx?" +
+                var cResponse = cClient.GetStringAsync(App.pUrl + "/getDisptachDet.aspx?" +
                                                                       "unid=" + App.pDeviceId + "&option=detail" + "&vchkey=" + this.cVchKey);
 
-                var cDeviceData = JsonConvert.DeserializeObject<List<DispDet>>(await cContenResulttString);
+                var cRows = JsonConvert.DeserializeObject<List<DispDet>>(await cResponse);
 
-                this.lstDisp.ItemsSource = cDeviceData;
+                this.lstDisp.ItemsSource = cRows;
 
                 // An empty result binds an empty list and leaves the header labels and extra
                 // fields at their XAML defaults.
-                if (cDeviceData.LongCount() > 0)
+                if (cRows.LongCount() > 0)
                 {
                     // Account name, bill date, extra fields and narration are taken from the first
                     // line only.
-                    var item = cDeviceData.ElementAt(0);
+                    var item = cRows.ElementAt(0);
                     this.par_name.Text = "A/c Name : " + item.PAR_NAME;
                     this.billdate.Text = "Bill Date : " + item.BILLDATE;
                     // Each extra field stays hidden unless it holds non-whitespace text, so blank

@@ -35,16 +35,16 @@ namespace TelviVex
                 var strParameter = "unid=" + App.pDeviceId;
                 var Response = await httpClient.GetStringAsync(App.pUrl + "/getOs.aspx?" + strParameter);
 
-                List<DispDet> ListDisp = JsonConvert.DeserializeObject<List<DispDet>>(Response);
-                lstOs.ItemsSource = ListDisp;
+                List<DispDet> bills = JsonConvert.DeserializeObject<List<DispDet>>(Response);
+                lstOs.ItemsSource = bills;
                 // An empty list hides the list and header and shows the "no details" frame
                 // instead.
-                if (ListDisp.LongCount() > 0)
+                if (bills.LongCount() > 0)
                 {
 
                     // Net balance over every listed bill, shown in the header; per-row amounts are
                     // formatted separately by the Amount converter.
-                    float m = ListDisp.Sum(c => c.BALAMT);
+                    float total = bills.Sum(c => c.BALAMT);
 
                     var cultureInfo = new CultureInfo("en-IN");
                     cultureInfo.NumberFormat.CurrencySymbol = "₹";
@@ -54,11 +54,11 @@ namespace TelviVex
                     // Blanking the negative sign makes a negative total print as its magnitude, so
                     // the direction comes only from the Cr/Db suffix added below.
                     cultureInfo.NumberFormat.NegativeSign = "";
-                    string m1 = string.Format(cultureInfo, "{0:c}", m);
+                    string totalText = string.Format(cultureInfo, "{0:c}", total);
                     // Positive totals read as credit; zero and negative totals read as debit.
                     // Example: 1500.5 gives "₹1,500.50 Cr", -200 gives "₹200.00 Db".
-                    m1 += m > 0 ? " Cr" : " Db";
-                    totos.Text = m1;
+                    totalText += total > 0 ? " Cr" : " Db";
+                    totos.Text = totalText;
                     nodet.IsVisible = false;
                     lstOs.IsVisible = true;
                     btotos.IsVisible = true;
@@ -92,7 +92,7 @@ namespace TelviVex
             await Navigation.PushModalAsync(new NavigationPage(new Cart()), false);
         }
 
-        private async void lstOs_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void LstOs_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             DispDet vItem = e.Item as DispDet;
             // Only the first character of TYPE decides; rows starting with B, A, G or 0 have no

@@ -199,7 +199,7 @@ namespace TelviVex
                 FontFamily = boldFont,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            specificationButton.Clicked += Button_Clicked;
+            specificationButton.Clicked += Specification_Clicked;
             Grid.SetColumn(specificationButton, 0);
             buttons.Children.Add(specificationButton);
 
@@ -211,7 +211,7 @@ namespace TelviVex
                 FontFamily = boldFont,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            bookButton.Clicked += Button_Clicked_2;
+            bookButton.Clicked += BookNow_Clicked;
             Grid.SetColumn(bookButton, 1);
             buttons.Children.Add(bookButton);
 

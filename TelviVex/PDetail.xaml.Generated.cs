@@ -61,8 +61,8 @@ namespace TelviVex
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				DownsampleToViewSize = true,
-				LoadingPlaceholder = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("more.png"),
-				ErrorPlaceholder = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("noimg.png"),
+				LoadingPlaceholder = "more.png",
+				ErrorPlaceholder = "noimg.png",
 				Margin = new Thickness(0, 0, 0, 45),
 				BitmapOptimizations = false,
 				CacheDuration = TimeSpan.FromDays(500)

@@ -71,8 +71,8 @@ namespace TelviVex
                 // selected card and the title.
                 foreach (var prd in _product.Where(c => c.PRD_CODE.ToUpper().Equals(this.prd_code.ToUpper())).ToList())
                 {
-                    var suid = _product.IndexOf(prd);
-                    cview.SelectedIndex = suid;
+                    var index = _product.IndexOf(prd);
+                    cview.SelectedIndex = index;
                     this.Title = prd.PRD_NAME;
                     title1.Text = prd.PRD_NAME;
                 }
@@ -108,7 +108,7 @@ namespace TelviVex
             { }
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private void Specification_Clicked(object sender, EventArgs e)
         {
             // Every field is blanked before the new values are filled, so values from a previously
             // viewed product never stay on screen.
@@ -193,15 +193,15 @@ namespace TelviVex
                 // The server replies with a JSON array of rows, and the first row's CNT holds the
                 // cart count. If the request, the parse or the index fails, the catch keeps the
                 // badge's previous text.
-                Int16 Cart = Int16.Parse(returnData[0]["CNT"].ToString());
-                cart.Text = Cart.ToString();
+                Int16 count = Int16.Parse(returnData[0]["CNT"].ToString());
+                cart.Text = count.ToString();
             }
             catch (Exception)
             {
             }
         }
 
-        private void Button_Clicked_1(object sender, EventArgs e)
+        private void Close_Clicked(object sender, EventArgs e)
         {
             specification.IsVisible = false;
             booking.IsVisible = false;
@@ -229,7 +229,7 @@ namespace TelviVex
             }
         }
 
-        private void Button_Clicked_2(object sender, EventArgs e)
+        private void BookNow_Clicked(object sender, EventArgs e)
         {
             booking.IsVisible = true;
             prdcode.Text = "";
@@ -258,7 +258,7 @@ namespace TelviVex
             amt.Text = "= ₹ 0.00";
             qty.Focus();
         }
-        private async void Button_Clicked_3(object sender, EventArgs e)
+        private async void Save_Clicked(object sender, EventArgs e)
         {
             ((Button)sender).IsEnabled = false;
             if (string.IsNullOrWhiteSpace(qty.Text))
@@ -340,21 +340,21 @@ namespace TelviVex
 
         private void Qty_TextChanged(object sender, TextChangedEventArgs e)
         {
-            float qy = 0;
-            float rt = 0;
+            float quantity = 0;
+            float unitRate = 0;
             if (! string.IsNullOrWhiteSpace(e.NewTextValue))
             {
-                float.TryParse(e.NewTextValue, out qy);
+                float.TryParse(e.NewTextValue, out quantity);
             }
             if (!string.IsNullOrWhiteSpace(rate.Text))
             {
-                float.TryParse(rate.Text, out rt);
+                float.TryParse(rate.Text, out unitRate);
             }
 
             // Unparsable or empty text counts as 0. Example: quantity 12 at rate 4.50 gives "= ₹
             // 54.00".
-            float am = qy * rt;
-            amt.Text = "= ₹ " + am.ToString("0.00");
+            float amount = quantity * unitRate;
+            amt.Text = "= ₹ " + amount.ToString("0.00");
         }
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)

@@ -45,7 +45,7 @@ namespace TelviVex
             }
         }
 
-        async private void Button_Clicked(object sender, EventArgs e)
+        async private void Search_Clicked(object sender, EventArgs e)
         {
             // Blank or whitespace-only input is rejected before any request is sent.
             if(string.IsNullOrWhiteSpace(searchText.Text))

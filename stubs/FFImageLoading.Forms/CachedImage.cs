@@ -15,15 +15,6 @@ namespace FFImageLoading.Forms
         public ImageSource LoadingPlaceholder { get; set; }
         public ImageSource ErrorPlaceholder { get; set; }
     }
-
-    /// <summary>Turns a file name or address into an ImageSource, as Xamarin.Forms does.</summary>
-    public class ImageSourceConverter : TypeConverter
-    {
-        public override object ConvertFromInvariantString(string value)
-        {
-            return new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString(value);
-        }
-    }
 }
 
 namespace FFImageLoading.Cache
