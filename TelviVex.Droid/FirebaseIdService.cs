@@ -34,31 +34,31 @@ namespace TelviVex.Droid
         // Called when Firebase issues or rotates this device's token. It sends the device id and
         // the token to the backend as query parameters, the same request MainActivity.OnSuccess
         // sends on launch.
-        public async override void OnNewToken(string p0)
+        public async override void OnNewToken(string token)
         {
             HttpClient client = new HttpClient();
             string stringUrl = App.pUrl + "UpdateRegId.aspx?";
 
             stringUrl = stringUrl + "unid=" + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
-            stringUrl = stringUrl + "&regid=" + p0;
+            stringUrl = stringUrl + "&regid=" + token;
 
            
             string response;
-            List<Dictionary<string, object>> Pessoa;
+            List<Dictionary<string, object>> rows;
 
             try
             {
                 // A failed request, or a reply that is not a JSON list of objects, ends up in the
                 // catch. The base call below runs either way.
                 response = await client.GetStringAsync(stringUrl);
-                Pessoa = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 
             }
             catch (Exception ex)
             {
             }
 
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
         }
 
         public override void OnMessageReceived(RemoteMessage message)

@@ -44,12 +44,12 @@ namespace TelviVex.Droid
 
             int pxWidth = Resources.DisplayMetrics.WidthPixels;
             int pxHeight = Resources.DisplayMetrics.HeightPixels;
-            float dx = Resources.DisplayMetrics.Density;
+            float density = Resources.DisplayMetrics.Density;
 
             // Converts pixels to density-independent units. For example, 1080 px at density 3
             // gives (1080 − 0.5) / 3 ≈ 359.83.
-            App.ScreenWidth  = (pxWidth  - 0.5f) / dx;
-            App.ScreenHeight = (pxHeight - 0.5f) / dx;
+            App.ScreenWidth  = (pxWidth  - 0.5f) / density;
+            App.ScreenHeight = (pxHeight - 0.5f) / density;
         
             LoadApplication(new App());
             // Also requests the current token, whose result arrives in OnSuccess.
@@ -123,7 +123,7 @@ namespace TelviVex.Droid
             System.Net.Http.HttpClient client;
 
             string stringUrl = App.pUrl + "UpdateRegId.aspx?";
-            List<Dictionary<string, object>> PessoaResult;
+            List<Dictionary<string, object>> rows;
 
             try
             {
@@ -133,7 +133,7 @@ namespace TelviVex.Droid
                 stringUrl = stringUrl + "&regid=" + regId;
 
                 string response = await client.GetStringAsync(stringUrl);
-                PessoaResult = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
             }
             catch (Exception ex)
             {

@@ -32,13 +32,12 @@ namespace TelviVex.Droid
             try
             {
                 var stackBuilder = TaskStackBuilder.Create(this);
-                var titulo = valuesForActivity.GetString("title");
+                var title = valuesForActivity.GetString("title");
                 var message = valuesForActivity.GetString("message");
 
-                var abr = Java.Lang.Class.FromType(typeof(MainActivity));
                 // Builds the back stack from MainActivity's declared parents and then adds
                 // MainActivity. The title and message are not passed to the activity.
-                stackBuilder.AddParentStack(abr);
+                stackBuilder.AddParentStack(Java.Lang.Class.FromType(typeof(MainActivity)));
                 stackBuilder.AddNextIntent(mainActivity);
                 PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(Environment.TickCount, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
@@ -54,7 +53,7 @@ namespace TelviVex.Droid
                 {
                     builder = new Notification.Builder(this)
                             .SetSmallIcon(Resource.Drawable.ic_action_apple)
-                            .SetContentTitle(titulo)
+                            .SetContentTitle(title)
                             .SetContentText(message)
                             .SetAutoCancel(true)
                             .SetStyle(new Notification.BigTextStyle().BigText(message))
@@ -66,7 +65,7 @@ namespace TelviVex.Droid
                 {
                     builder = new Notification.Builder(this)
                            .SetSmallIcon(Resource.Drawable.ic_action_apple)
-                           .SetContentTitle(titulo)
+                           .SetContentTitle(title)
                            .SetContentText(message)
                            .SetAutoCancel(true)
                            .SetStyle(new Notification.BigTextStyle().BigText(message))
@@ -92,7 +91,7 @@ namespace TelviVex.Droid
                         .SetSmallIcon(Resource.Drawable.ic_action_apple)
                         .SetLargeIcon(BitmapFactory.DecodeResource(Application.Context.Resources, Resource.Mipmap.icon))
                         .SetColor(ContextCompat.GetColor(this, Resource.Color.colorAccent))
-                        .SetContentTitle(titulo)
+                        .SetContentTitle(title)
                         .SetContentText(message)
                         .SetAutoCancel(true)
                         .SetStyle(new Notification.BigTextStyle().BigText(message))

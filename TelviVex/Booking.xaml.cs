@@ -31,14 +31,14 @@ namespace TelviVex
 			try
 			{
 				HttpClient client = new HttpClient();
-				string postData = "unid=" + App.pDeviceId;
-				var jSonDt = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + postData);
-				var jSonPost = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jSonDt);
+				string query = "unid=" + App.pDeviceId;
+				var json = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + query);
+				var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
 				// Only the first row's CNT field is read. short.Parse throws on values above 32767
 				// or non-numbers, and an empty array throws on [0]; the catch then leaves the
 				// badge text unchanged.
-				int len = short.Parse(jSonPost[0]["CNT"].ToString());
-				cart.Text = len.ToString();
+				int count = short.Parse(rows[0]["CNT"].ToString());
+				cart.Text = count.ToString();
 
 			}
 			catch(Exception e)
@@ -51,13 +51,13 @@ namespace TelviVex
 			try
 			{
 				HttpClient client = new HttpClient();
-				string postData = "unid=" + App.pDeviceId;
-				postData += "&option=summary";
-				var jSonDt = await client.GetStringAsync(App.pUrl + "/getBooking.aspx?" + postData);
-				var BookDt = JsonConvert.DeserializeObject<List<BookDet>>(jSonDt);
-				if (BookDt.LongCount() != 0)
+				string query = "unid=" + App.pDeviceId;
+				query += "&option=summary";
+				var json = await client.GetStringAsync(App.pUrl + "/getBooking.aspx?" + query);
+				var bookings = JsonConvert.DeserializeObject<List<BookDet>>(json);
+				if (bookings.LongCount() != 0)
 				{
-					lstBook.ItemsSource = BookDt; lstBook.IsVisible = true; this.nocart.IsVisible = false;
+					lstBook.ItemsSource = bookings; lstBook.IsVisible = true; this.nocart.IsVisible = false;
 				}
 				else
 				{
@@ -84,10 +84,10 @@ namespace TelviVex
 		}
 		async void LstBook_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
-			var sp = e.Item as BookDet;
+			var booking = e.Item as BookDet;
 			// BILLDATE is passed as yyyy/MM/dd, with slashes whatever the device's culture, alongside
 			// the display string BDATE.
-			await Navigation.PushAsync(new BookDetail(sp.BILLDATE.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), sp.BDATE));
+			await Navigation.PushAsync(new BookDetail(booking.BILLDATE.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), booking.BDATE));
 
 		}
 	}

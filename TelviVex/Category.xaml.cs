@@ -70,12 +70,12 @@ namespace TelviVex
 
                 
                 var content = await httpClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + url);
-                var post = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
+                var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(content);
 
 
                 // Parsed as a short, so a count above 32767 throws and the badge keeps its old
                 // text, as does any other failure.
-                int cnt = short.Parse(post[0]["CNT"].ToString());
+                int cnt = short.Parse(rows[0]["CNT"].ToString());
                 cart.Text = cnt.ToString();
                
             }
@@ -92,11 +92,11 @@ namespace TelviVex
                 url += "&mcatg=" + cCode.ToString();
                 var content = await httpClient.GetStringAsync(App.pUrl + "/getCategory.aspx?" + url);
 
-                var post = JsonConvert.DeserializeObject<List<Tables>>(content);
+                var rows = JsonConvert.DeserializeObject<List<Tables>>(content);
                 // Kept apart from ItemsSource so filtering always works from the full fetched
                 // list.
-                _category = new ObservableCollection<Tables>(post);
-                lstCatg.ItemsSource = post;
+                _category = new ObservableCollection<Tables>(rows);
+                lstCatg.ItemsSource = rows;
 
             }
             catch (Exception ex)
@@ -142,9 +142,9 @@ namespace TelviVex
         private async void LstCatg_ItemTapped(object sender, ItemTappedEventArgs e)
         {
 
-            Tables ev = e.Item as Tables;
+            Tables category = e.Item as Tables;
 
-            await Navigation.PushAsync(new SubCatg(ev.CCODE.ToString() + "`!~" + ev.NAME));
+            await Navigation.PushAsync(new SubCatg(category.CCODE.ToString() + "`!~" + category.NAME));
         }
 
         async void Back_Tapped(object sender, System.EventArgs e)

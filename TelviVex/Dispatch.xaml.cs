@@ -32,18 +32,18 @@ namespace TelviVex
         {
             try
             {
-                HttpClient StrClient = new HttpClient();
-                string content = "unid=" + App.pDeviceId;
-                List<Dictionary<string, object>> dynamiclist;
+                HttpClient client = new HttpClient();
+                string query = "unid=" + App.pDeviceId;
+                List<Dictionary<string, object>> rows;
                 // Any network or parse failure is swallowed below, leaving the badge text
                 // unchanged.
-                string res = await StrClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + content);
-                dynamiclist = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(res);
+                string json = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + query);
+                rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 // Expects a non-empty array whose first row has CNT; short.Parse throws above
                 // 32767, which the catch also hides.
-                int qtyind = short.Parse(dynamiclist[0]["CNT"].ToString());
+                int count = short.Parse(rows[0]["CNT"].ToString());
 
-                cart.Text = "" + qtyind;
+                cart.Text = "" + count;
             }
             catch { }
         }
@@ -51,17 +51,17 @@ namespace TelviVex
         {
             try
             {
-                HttpClient StrClient = new HttpClient();
-                string content = "unid=" + App.pDeviceId;
-                content += "&option=summary";
-                List<DispDet> StrDetail;
-                string res = await StrClient.GetStringAsync(App.pUrl + "/getDispatch.aspx?" + content);
-                StrDetail = JsonConvert.DeserializeObject<List<DispDet>>(res);
+                HttpClient client = new HttpClient();
+                string query = "unid=" + App.pDeviceId;
+                query += "&option=summary";
+                List<DispDet> dispatches;
+                string json = await client.GetStringAsync(App.pUrl + "/getDispatch.aspx?" + query);
+                dispatches = JsonConvert.DeserializeObject<List<DispDet>>(json);
                 // An empty array shows the no-dispatch frame instead of the list; a null result
                 // throws and shows neither.
-                if (StrDetail.LongCount() != 0)
+                if (dispatches.LongCount() != 0)
                 {
-                    lstDisp.ItemsSource = StrDetail;
+                    lstDisp.ItemsSource = dispatches;
                     lstDisp.IsVisible = true;
                     nocart.IsVisible = false;
                 }
@@ -90,9 +90,9 @@ namespace TelviVex
         }
         private async void LstDisp_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            DispDet itm = e.Item as DispDet;
+            DispDet dispatch = e.Item as DispDet;
             // Assumes every list item is a DispDet.
-            await Navigation.PushAsync(new DispatchDetail(itm.VCHKEY, itm.VCHNO));
+            await Navigation.PushAsync(new DispatchDetail(dispatch.VCHKEY, dispatch.VCHNO));
         }
 
     }

@@ -35,18 +35,18 @@ namespace TelviVex
                 var uri = new Uri(App.pUrl + "/getLedger.aspx?" + parms);
             var json = await httpClient.GetStringAsync(uri);
 
-                var data1 = JsonConvert.DeserializeObject<List<LedgerDet>>(json);
+                var entries = JsonConvert.DeserializeObject<List<LedgerDet>>(json);
 
-                if (data1.LongCount() != 0)
+                if (entries.LongCount() != 0)
                 {
-                    lstLedger.ItemsSource = data1;
+                    lstLedger.ItemsSource = entries;
                     // Opening balance and financial-year text are read from the first entry only;
                     // the list must be non-empty here.
-                    var obj = data1.ElementAt(0);
-                    var opbl = obj.OPNBAL;
-                    var dbt = data1.Sum(c => c.DEBIT);
-                    var cdt = data1.Sum(c => c.CREDIT);
-                    fydate.Text = obj.FYDATE;
+                    var first = entries.ElementAt(0);
+                    var opbl = first.OPNBAL;
+                    var dbt = entries.Sum(c => c.DEBIT);
+                    var cdt = entries.Sum(c => c.CREDIT);
+                    fydate.Text = first.FYDATE;
                     // Closing balance is opening minus total debit plus total credit, rounded to
                     // whole units only to decide visibility, e.g. 1000 - 400 + 150 = 750. A
                     // closing balance that rounds to zero shows the "no details" panel even when

@@ -34,11 +34,11 @@ namespace TelviVex
                 string surl = App.pUrl + "/getCart.aspx?";
                 surl += "unid=" + App.pDeviceId;
 
-                var sresult = await client.GetStringAsync(surl);
-                var sovc = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(sresult);
+                var json = await client.GetStringAsync(surl);
+                var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 // The count is parsed as a short, so a value above 32767, a missing CNT key or an
                 // empty list throws and the catch leaves the badge text unchanged.
-                int cnt = short.Parse(sovc[0]["CNT"].ToString());
+                int cnt = short.Parse(rows[0]["CNT"].ToString());
                 this.cart.Text = cnt.ToString();
             }
             catch (Exception ex)
@@ -64,13 +64,13 @@ namespace TelviVex
                 surl += "unid=" + App.pDeviceId;
                 surl += "&ntype=" + "I";
 
-                var sresult = await client.GetStringAsync(surl);
-                var ssb = JsonConvert.DeserializeObject<List<Tables>>(sresult);
+                var json = await client.GetStringAsync(surl);
+                var categories = JsonConvert.DeserializeObject<List<Tables>>(json);
 
-                this._category = new ObservableCollection<Tables>(ssb);
+                this._category = new ObservableCollection<Tables>(categories);
                 // The list binds to the deserialized list itself, not to the ObservableCollection
                 // kept in _category, so changes to _category do not update the view.
-                this.lstCatg.ItemsSource = ssb;
+                this.lstCatg.ItemsSource = categories;
             }
             catch (Exception ex)
             {
@@ -80,11 +80,11 @@ namespace TelviVex
 
         async void LstCatg_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var mode = e.Item as Tables;
+            var category = e.Item as Tables;
 
             // The category code and name are joined with "`!~" into one string, so a name
             // containing that sequence would split wrongly in Category.
-            await this.Navigation.PushModalAsync(new NavigationPage(new Category(mode.CCODE.ToString() + "`!~" + mode.NAME)), false);
+            await this.Navigation.PushModalAsync(new NavigationPage(new Category(category.CCODE.ToString() + "`!~" + category.NAME)), false);
         }
 
         async void Cart_Clicked(object sender, EventArgs e)

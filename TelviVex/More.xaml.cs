@@ -1,4 +1,3 @@
-#pragma warning disable CS0105
 using TelviVex.Services;
 using Newtonsoft.Json;
 using System;
@@ -8,10 +7,6 @@ using System.Net.Http;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml;
-#pragma warning restore CS0105
 
 namespace TelviVex
 {
@@ -41,12 +36,12 @@ namespace TelviVex
             try
             {
                 // The device id is what ties the basket to this phone on the server.
-                string strUrl = "unid=" + App.pDeviceId;
+                string query = "unid=" + App.pDeviceId;
 
                 HttpClient httpClient = new HttpClient();
-                string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + strUrl);
+                string jsonResponse = await httpClient.GetStringAsync(App.pUrl + "/getCart.aspx?" + query);
 
-                List<Dictionary<string, object>> deserializedCart = new List<Dictionary<string, object>>(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonResponse));
+                List<Dictionary<string, object>> deserializedCart = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(jsonResponse);
 
                 // Only the first row's CNT is read. The value must parse as Int16 (-32768 to
                 // 32767). Otherwise the exception is caught below and the badge keeps its previous

@@ -29,12 +29,12 @@ namespace TelviVex
 
                 string url = App.pUrl + "getCart.aspx?";
                 var response = await client.GetStringAsync(url + cUrl);
-                var json = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
+                var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(response);
                 // An empty result or a non-numeric CNT throws, and the catch leaves the badge text
                 // unchanged.
-                var qty = Int16.Parse(json[0]["CNT"].ToString());
+                var count = Int16.Parse(rows[0]["CNT"].ToString());
 
-                cart.Text = qty.ToString();
+                cart.Text = count.ToString();
             }
             catch (Exception)
             {
@@ -62,11 +62,11 @@ namespace TelviVex
                 cUrl = cUrl + "&category=";
                 string url = App.pUrl + "getSubCategory.aspx?";
                 var response = await client.GetStringAsync(url + cUrl);
-                var dJson = JsonConvert.DeserializeObject<List<Tables>>(response);
+                var categories = JsonConvert.DeserializeObject<List<Tables>>(response);
 
 
-                _category = new ObservableCollection<Tables>(dJson);
-                lstCatg.ItemsSource = dJson;
+                _category = new ObservableCollection<Tables>(categories);
+                lstCatg.ItemsSource = categories;
             }
             catch (Exception ex)
             {

@@ -302,19 +302,19 @@ namespace TelviVex
                 try
                 {
                     var result = await _client.GetStringAsync(App.pUrl + "/ChkUid.aspx?unid=" + App.pDeviceId);
-                    List<Dictionary<string, object>> getDashData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
-                    byte ResultId = byte.Parse(getDashData[0]["result"].ToString());
+                    List<Dictionary<string, object>> rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
+                    byte ResultId = byte.Parse(rows[0]["result"].ToString());
                     // On approval the stored name comes from the server reply, not from the form,
                     // since this button can be reached without the form having been filled in on
                     // this run.
                     if (ResultId == 1) //Admin Approved
                     {
-                        Application.Current.Properties[App.pAppName + "_username"] = getDashData[0]["username"];
+                        Application.Current.Properties[App.pAppName + "_username"] = rows[0]["username"];
                         Xamarin.Forms.Application.Current.MainPage = new Dashboard();
                     }
                     else
                     {
-                        lblmsg.Text = getDashData[0]["message"].ToString();
+                        lblmsg.Text = rows[0]["message"].ToString();
                     }
                 }
                 catch (Exception ex)
@@ -339,8 +339,8 @@ namespace TelviVex
                     // The server removes this device's registration; only a success result brings
                     // the empty form back.
                     var result = await _client.GetStringAsync(App.pUrl + "DeleteRegister.aspx?unid=" + App.pDeviceId);
-                    List<Dictionary<string, object>> getDashData = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
-                    byte ResultId = byte.Parse(getDashData[0]["result"].ToString());
+                    List<Dictionary<string, object>> rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(result);
+                    byte ResultId = byte.Parse(rows[0]["result"].ToString());
                     if (ResultId == 1) //Delete Success
                     {
                         Title = App.pTitle;
@@ -353,7 +353,7 @@ namespace TelviVex
                     }
                     else
                     {
-                        lblmsg.Text = getDashData[0]["message"].ToString();
+                        lblmsg.Text = rows[0]["message"].ToString();
                     }
                 }
                 catch (Exception ex)

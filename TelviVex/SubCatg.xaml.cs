@@ -58,11 +58,11 @@ namespace TelviVex
                 HttpClient client = new HttpClient();
                 string URL = "unid=" + App.pDeviceId;
 
-                var GetCart = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + URL);
-                var listCSales = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(GetCart);
+                var json = await client.GetStringAsync(App.pUrl + "/getCart.aspx?" + URL);
+                var rows = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
                 // Count comes from the first row's CNT; on any error the badge keeps its previous
                 // text.
-                int count = Int16.Parse(listCSales[0]["CNT"].ToString());
+                int count = Int16.Parse(rows[0]["CNT"].ToString());
 
                 cart.Text = count.ToString();
             }
@@ -82,8 +82,8 @@ namespace TelviVex
                 URL = URL + "&ntype=I";
                 URL = URL + "&category=" + cCode.ToString();
 
-                var GetCategory = await client.GetStringAsync(App.pUrl + "/getSubCategory.aspx?" + URL);
-                var listcategory = JsonConvert.DeserializeObject<List<Tables>>(GetCategory);
+                var json = await client.GetStringAsync(App.pUrl + "/getSubCategory.aspx?" + URL);
+                var listcategory = JsonConvert.DeserializeObject<List<Tables>>(json);
                 // Keeps the full list so each search filters from all entries, not from the last
                 // result.
                 _scategory = new ObservableCollection<Tables>(listcategory);
