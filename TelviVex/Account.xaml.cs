@@ -47,16 +47,16 @@ namespace TelviVex
                 var chkUid = await client.GetStringAsync(App.pUrl + "/ChkUid.aspx?" + mRoute);
                 var chklist = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(chkUid);
                 // CCODE values here must match the cases in LstMenu_ItemTapped.
-                List<Tables> mList = new List<Tables>();
-                mList.Add(new Tables() { CCODE = 1, NAME = "Booking" });
-                mList.Add(new Tables() { CCODE = 2, NAME = "Dispatch" });
+                List<Tables> menu = new List<Tables>();
+                menu.Add(new Tables() { CCODE = 1, NAME = "Booking" });
+                menu.Add(new Tables() { CCODE = 2, NAME = "Dispatch" });
                 // Only a value of exactly 1 adds the entry. A missing or other flag leaves it out,
                 // and Booking and Dispatch are shown either way.
                 if (chklist[0].TryGetValue("outstand", out var outstand) && outstand?.ToString() == "1")
-                    mList.Add(new Tables() { CCODE = 3, NAME = "Outstanding" });
+                    menu.Add(new Tables() { CCODE = 3, NAME = "Outstanding" });
                 if (chklist[0].TryGetValue("ledger", out var ledger) && ledger?.ToString() == "1")
-                    mList.Add(new Tables() { CCODE = 4, NAME = "Ledger" });
-                lstMenu.ItemsSource = mList;
+                    menu.Add(new Tables() { CCODE = 4, NAME = "Ledger" });
+                lstMenu.ItemsSource = menu;
             }
             catch (Exception ex)
             {

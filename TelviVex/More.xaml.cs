@@ -81,15 +81,15 @@ namespace TelviVex
             // as empty.
             if (!string.IsNullOrWhiteSpace(vCompany.CONTACT))
             {
-                FormattedString gfs = new FormattedString();
+                FormattedString contactText = new FormattedString();
 
-                gfs.Spans.Add(new Xamarin.Forms.Span
+                contactText.Spans.Add(new Xamarin.Forms.Span
                 {
                     Text = vCompany.CONTACT,
                     FontFamily = App.cNormalFont
                 });
 
-                addr.FormattedText = gfs;
+                addr.FormattedText = contactText;
                 addr.LineBreakMode = LineBreakMode.WordWrap;
                 addr.IsVisible = true;
             }
@@ -101,15 +101,15 @@ namespace TelviVex
 
             if (!string.IsNullOrWhiteSpace(vCompany.TELNO1))
             {
-                FormattedString gfs2 = new FormattedString();
+                FormattedString telText = new FormattedString();
 
-                gfs2.Spans.Add(new Xamarin.Forms.Span
+                telText.Spans.Add(new Xamarin.Forms.Span
                 {
                     Text = "Tel No.:" + vCompany.TELNO1,
                     FontFamily = App.cNormalFont
                 });
 
-                telno.FormattedText = gfs2;
+                telno.FormattedText = telText;
                 telno.IsVisible = true;
             }
             else
@@ -120,15 +120,15 @@ namespace TelviVex
 
             if (!string.IsNullOrWhiteSpace(vCompany.MOBNO))
             {
-                FormattedString gfs3 = new FormattedString();
+                FormattedString mobText = new FormattedString();
 
-                gfs3.Spans.Add(new Xamarin.Forms.Span
+                mobText.Spans.Add(new Xamarin.Forms.Span
                 {
                     Text = "Mob No.: " + vCompany.MOBNO,
                     FontFamily = App.cNormalFont
                 });
 
-                mobno.FormattedText = gfs3;
+                mobno.FormattedText = mobText;
                 mobno.IsVisible = true;
             }
             else
@@ -139,15 +139,15 @@ namespace TelviVex
 
             if (!string.IsNullOrWhiteSpace(vCompany.EMAIL))
             {
-                FormattedString gfs4 = new FormattedString();
+                FormattedString emailText = new FormattedString();
 
-                gfs4.Spans.Add(new Xamarin.Forms.Span
+                emailText.Spans.Add(new Xamarin.Forms.Span
                 {
                     Text = "Email.: " + vCompany.EMAIL,
                     FontFamily = App.cNormalFont
                 });
 
-                email.FormattedText = gfs4;
+                email.FormattedText = emailText;
                 email.IsVisible = true;
             }
             else

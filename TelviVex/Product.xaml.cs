@@ -67,31 +67,31 @@ namespace TelviVex
                 string wUrl = "unid=" + App.pDeviceId;
                 wUrl+= "&ntype=" + cType;
                 wUrl+= "&subcatg=" + cCode.ToString();
-                var productL = JsonConvert.DeserializeObject<List<ProductDet>>(await http.GetStringAsync( $"{App.pUrl}/getPrdList.aspx?{wUrl}"));
-                // _product holds the same item objects as productL, so PIMG set below also shows
+                var products = JsonConvert.DeserializeObject<List<ProductDet>>(await http.GetStringAsync( $"{App.pUrl}/getPrdList.aspx?{wUrl}"));
+                // _product holds the same item objects as products, so PIMG set below also shows
                 // in the bound list; searches filter _product.
-                _product = new ObservableCollection<ProductDet>(productL);
-                foreach (var temp in _product)
+                _product = new ObservableCollection<ProductDet>(products);
+                foreach (var product in _product)
                 {
                     List<PrdImg> productImg = new List<PrdImg>();
                     // Only the main image carries PRD_CODE1; extra images get suffixed codes such
                     // as "A10_2".
-                    productImg.Add(new PrdImg { PRD_IMG = temp.IMG, PRD_CODE = temp.PRD_CODE,PRD_CODE1=temp.PRD_CODE });
-                    if(temp.IMAGEYESNO1 != 0)
+                    productImg.Add(new PrdImg { PRD_IMG = product.IMG, PRD_CODE = product.PRD_CODE,PRD_CODE1=product.PRD_CODE });
+                    if(product.IMAGEYESNO1 != 0)
                     {
-                        productImg.Add(new PrdImg { PRD_IMG = temp.IMG1, PRD_CODE = temp.PRD_CODE + "_1"});
+                        productImg.Add(new PrdImg { PRD_IMG = product.IMG1, PRD_CODE = product.PRD_CODE + "_1"});
                     }
-                    if (temp.IMAGEYESNO2 != 0)
+                    if (product.IMAGEYESNO2 != 0)
                     {
-                        productImg.Add(new PrdImg { PRD_IMG = temp.IMG2, PRD_CODE = temp.PRD_CODE + "_2" });
+                        productImg.Add(new PrdImg { PRD_IMG = product.IMG2, PRD_CODE = product.PRD_CODE + "_2" });
                     }
-                    if (temp.IMAGEYESNO3 != 0)
+                    if (product.IMAGEYESNO3 != 0)
                     {
-                        productImg.Add(new PrdImg { PRD_IMG = temp.IMG3, PRD_CODE = temp.PRD_CODE + "_3" });
+                        productImg.Add(new PrdImg { PRD_IMG = product.IMG3, PRD_CODE = product.PRD_CODE + "_3" });
                     }
-                    temp.PIMG = productImg;
+                    product.PIMG = productImg;
                 }
-                lstProduct.ItemsSource = productL;
+                lstProduct.ItemsSource = products;
             }
             catch (Exception ex)
             {
@@ -109,12 +109,12 @@ namespace TelviVex
         {
             try
             {
-                List<ProductDet> wProduct;
+                List<ProductDet> filtered;
                 if (!string.IsNullOrWhiteSpace(searchText))
-                    wProduct = _product.Where(c => c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())).ToList();
+                    filtered = _product.Where(c => c.PRD_NAME.ToUpper().Contains(searchText.ToUpper())).ToList();
                 else
-                    wProduct = _product.ToList();
-                lstProduct.ItemsSource = wProduct.ToList();
+                    filtered = _product.ToList();
+                lstProduct.ItemsSource = filtered.ToList();
 
             }
             catch (Exception ex)
@@ -125,8 +125,8 @@ namespace TelviVex
         }
         async void LstProduct_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
-            ProductDet temp = e.Item as ProductDet;
-            await Navigation.PushAsync(new PDetail(temp.PRD_CODE, temp.PRD_NAME, cCode,_product,false));
+            ProductDet product = e.Item as ProductDet;
+            await Navigation.PushAsync(new PDetail(product.PRD_CODE, product.PRD_NAME, cCode,_product,false));
         }
         async void Cart_Clicked(object sender, EventArgs e)
         {

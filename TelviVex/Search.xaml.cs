@@ -70,38 +70,38 @@ namespace TelviVex
                     // The full result list is kept so the detail page receives every product from
                     // this search, not just the tapped one.
                     _product = new ObservableCollection<ProductDet>(ret);
-                    foreach (ProductDet obj in _product)
+                    foreach (ProductDet product in _product)
                     {
-                        List<PrdImg> PImg = new List<PrdImg>();
+                        List<PrdImg> images = new List<PrdImg>();
                         // The main image is always first; extra images are added only when their
                         // flag is nonzero, with the code suffixed, e.g. "A12" gives "A12",
                         // "A12_1", "A12_3" when flags 1 and 3 are set.
-                        PImg.Add(new PrdImg()
+                        images.Add(new PrdImg()
                         {
-                            PRD_IMG = obj.IMG,
-                            PRD_CODE = obj.PRD_CODE,
-                            PRD_CODE1 = obj.PRD_CODE
+                            PRD_IMG = product.IMG,
+                            PRD_CODE = product.PRD_CODE,
+                            PRD_CODE1 = product.PRD_CODE
                         });
 
-                        if (obj.IMAGEYESNO1 != 0)
-                            PImg.Add(new PrdImg()
+                        if (product.IMAGEYESNO1 != 0)
+                            images.Add(new PrdImg()
                             {
-                                PRD_IMG = obj.IMG1,
-                                PRD_CODE = obj.PRD_CODE + "_1"
+                                PRD_IMG = product.IMG1,
+                                PRD_CODE = product.PRD_CODE + "_1"
                             });
-                        if (obj.IMAGEYESNO2 != 0)
-                            PImg.Add(new PrdImg()
+                        if (product.IMAGEYESNO2 != 0)
+                            images.Add(new PrdImg()
                             {
-                                PRD_IMG = obj.IMG2,
-                                PRD_CODE = obj.PRD_CODE + "_2"
+                                PRD_IMG = product.IMG2,
+                                PRD_CODE = product.PRD_CODE + "_2"
                             });
-                        if (obj.IMAGEYESNO3 != 0)
-                            PImg.Add(new PrdImg()
+                        if (product.IMAGEYESNO3 != 0)
+                            images.Add(new PrdImg()
                             {
-                                PRD_IMG = obj.IMG3,
-                                PRD_CODE = obj.PRD_CODE + "_3"
+                                PRD_IMG = product.IMG3,
+                                PRD_CODE = product.PRD_CODE + "_3"
                             });
-                        obj.PIMG = PImg;
+                        product.PIMG = images;
                     }
                     lstProduct.ItemsSource = ret;
                     lstProduct.IsVisible = true;
