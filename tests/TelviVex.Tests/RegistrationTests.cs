@@ -56,7 +56,8 @@ public class RegistrationTests
             phone.Tap("(Ok)");
             Assert.True(h.WaitFor("Invalid OTP."), h.Screen);
             phone.Answer(false);
-            Assert.True(h.WaitFor("(Resend OTP)"), h.Screen);
+            // Resend is enabled once the countdown has run out, when the OTP has expired.
+            Assert.True(phone.WaitFor(() => h.Screen.Contains("(Resend OTP)") && !h.Screen.Contains("(Resend OTP) disabled")), h.Screen);
             phone.Type("OTP", h.Service.registrations[h.DeviceId].Otp);
             phone.Tap("(Ok)");
             Assert.True(h.WaitFor("OTP Expired.Please click on Resend for New OTP."), h.Screen);
