@@ -84,8 +84,8 @@ namespace TelviVex
                 BorderColor = Color.Red,
                 Padding = new Thickness(0)
             };
-            AbsoluteLayout.SetLayoutBounds(badgeFrame, new Rectangle(0.9, -0.1, -1, -1));
-            AbsoluteLayout.SetLayoutFlags(badgeFrame, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
+            AbsoluteLayout.SetLayoutBounds(badgeFrame, new Rectangle(0.9, -0.1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+            AbsoluteLayout.SetLayoutFlags(badgeFrame, AbsoluteLayoutFlags.PositionProportional);
 
             var badgeLayout = new StackLayout { BackgroundColor = Color.Red };
             cart = new Label
@@ -175,7 +175,7 @@ namespace TelviVex
                 IsRunning = true
             };
             AbsoluteLayout.SetLayoutBounds(activityIndicator, new Rectangle(0.5, 0.5, 100, 100));
-            AbsoluteLayout.SetLayoutFlags(activityIndicator, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
+            AbsoluteLayout.SetLayoutFlags(activityIndicator, AbsoluteLayoutFlags.PositionProportional);
             popup.Content = activityIndicator;
             rootLayout.Children.Add(popup);
 
